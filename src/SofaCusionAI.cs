@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class SofaCusionAI : MonoBehaviour {
+	void Start () {
+		
+	}
+
+	void OnCollisionEnter(Collision collision)
+	{
+		gameObject.GetComponent<Animator>().Play("sofacushion");
+	}
+}
