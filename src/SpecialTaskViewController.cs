@@ -3,11 +3,8 @@ using UnityEngine.SceneManagement;
 using System;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;
-using Facebook.Unity;
-using Firebase.Messaging;
 using UnityEngine.Networking;
 using Firebase.Database;
-using DB.UserAuthOp;
 
 
 /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using DBUserMgr;
+using static DBUserMgr;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 

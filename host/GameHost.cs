@@ -1,0 +1,159 @@
+// The engine's part of the game's start: the frame loop on a simulated clock, and the player's commands.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using Firebase;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+public static class GameHost
+{
+    static string dataFolder;
+
+    /// <summary>Starts the game at the splash scene: the servers from the data folder (or the seed), the scene table, one frame.</summary>
+    public static void Start(string data = null, bool echo = true)
+    {
+        dataFolder = data;
+        if (data == null) Backend.Reset();
+        else Backend.Load(data);
+        Restart(echo);
+    }
+
+    /// <summary>Starts the game again on the servers as they are, as a second session would: nobody signed in.</summary>
+    public static void Restart(bool echo = true)
+    {
+        Engine.Reset();
+        StandInStore.Reset();
+        Backend.Disconnect();
+        Engine.EchoLog = echo;
+        SceneTable.Register();
+        Engine.Run(() => SceneManager.LoadScene("0SplashScene"));
+        Frames(1);
+    }
+
+    /// <summary>Saves the servers' state to the data folder, as the real servers keep it between sessions.</summary>
+    public static void Quit()
+    {
+        if (dataFolder != null) Backend.Save(dataFolder);
+    }
+
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++) Engine.Frame();
+    }
+
+    public static void Wait(float seconds)
+    {
+        Frames(Math.Max(1, (int)Math.Ceiling(seconds / Time.frameDeltaTime - 1e-4)));
+    }
+
+    public static string PathOf(GameObject go)
+    {
+        var path = go.name;
+        for (var t = go.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+        return path;
+    }
+
+    /// <summary>The first active object with this path ("Root/Child/..."), in any loaded scene.</summary>
+    public static GameObject Find(string path)
+    {
+        return Engine.AllObjects().FirstOrDefault(go => go.activeInHierarchy && PathOf(go) == path);
+    }
+
+    public static T Find<T>(string path) where T : Component
+    {
+        var go = Find(path);
+        if (go == null) throw new ArgumentException("No active object at " + path);
+        var component = go.GetComponent<T>();
+        if (component == null) throw new ArgumentException(path + " has no " + typeof(T).Name);
+        return component;
+    }
+
+    public static void Click(string path)
+    {
+        var button = Find<Button>(path);
+        if (!button.interactable) Console.WriteLine("(" + path + " is not interactable)");
+        Engine.Run(button.Press);
+        Frames(1);
+    }
+
+    public static void Type(string path, string text)
+    {
+        var field = Find<InputField>(path);
+        Engine.Run(() =>
+        {
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+        });
+        Frames(1);
+    }
+
+    public static void Key(string name)
+    {
+        var key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+        Engine.KeyDown(key);
+        Frames(1);
+        Engine.KeyUp(key);
+        Frames(1);
+    }
+
+    public static void Load(string scene)
+    {
+        Engine.Run(() => SceneManager.LoadScene(scene));
+        Frames(1);
+    }
+
+    /// <summary>The screen: each active object with a text, a field, a button, a toggle, a slider or a part-filled image.</summary>
+    public static string Show(string prefix = null)
+    {
+        var text = new StringBuilder();
+        text.AppendLine("scenes: " + string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)));
+        foreach (var go in Engine.AllObjects().Where(o => o.activeInHierarchy))
+        {
+            var path = PathOf(go);
+            if (prefix != null && !path.StartsWith(prefix, StringComparison.Ordinal)) continue;
+            var parts = new StringBuilder();
+            var field = go.GetComponent<InputField>();
+            var label = go.GetComponent<Text>();
+            var button = go.GetComponent<Button>();
+            var toggle = go.GetComponent<Toggle>();
+            var slider = go.GetComponent<Slider>();
+            var image = go.GetComponent<Image>();
+            if (field != null) parts.Append(" [field \"" + field.text + "\"]");
+            else if (label != null && label.text.Length > 0 && (go.transform.parent == null || go.transform.parent.GetComponent<InputField>() == null)) parts.Append(" \"" + label.text + "\"");
+            if (button != null) parts.Append(button.interactable ? " [button]" : " [button, not interactable]");
+            if (toggle != null) parts.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
+            if (slider != null) parts.Append(" [slider " + slider.value.ToString("0.00", CultureInfo.InvariantCulture) + "]");
+            if (image != null && image.fillAmount < 1f) parts.Append(" [fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]");
+            if (parts.Length > 0) text.AppendLine(path + parts);
+        }
+        foreach (var label in GUI.Labels) text.AppendLine("[gui] " + label);
+        return text.ToString();
+    }
+
+    /// <summary>
+    /// One command: click PATH | type PATH TEXT | key NAME | wait SECONDS | load SCENE | show [PREFIX] | quit.
+    /// Returns false on quit.
+    /// </summary>
+    public static bool Command(string line)
+    {
+        var words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        string verb = words[0].ToLowerInvariant(), first = words.Length > 1 ? words[1] : null, rest = words.Length > 2 ? words[2] : string.Empty;
+        switch (verb)
+        {
+            case "click": Click(first); break;
+            case "type": Type(first, rest); break;
+            case "key": Key(first); break;
+            case "wait": Wait(float.Parse(first, CultureInfo.InvariantCulture)); break;
+            case "load": Load(first); break;
+            case "show": Console.Write(Show(first)); break;
+            case "quit": return false;
+            default: throw new ArgumentException("Unknown command: " + verb);
+        }
+        return true;
+    }
+}

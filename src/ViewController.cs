@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Base of every screen. Each screen is a scene: LoadScene replaces the open screens, LoadPopUpScene opens one over
+/// them, and both hand their objects to the new screen's PassDownObject once it has loaded, before it starts.
+/// </summary>
+public class ViewController : MonoBehaviour
+{
+    /// <summary>The screens loaded now, in the order they opened.</summary>
+    public static List<ViewController> LoadedPopUpScene = new List<ViewController>();
+
+    void Awake()
+    {
+        LoadedPopUpScene.Add(this);
+    }
+
+    void OnDestroy()
+    {
+        LoadedPopUpScene.Remove(this);
+    }
+
+    protected virtual void PassDownObject(object[] receiveObjects)
+    {
+    }
+
+    public void LoadScene(eScene scene, params object[] passDownObjects)
+    {
+        Open(scene, LoadSceneMode.Single, passDownObjects);
+    }
+
+    public void LoadPopUpScene(eScene scene, params object[] passDownObjects)
+    {
+        Open(scene, LoadSceneMode.Additive, passDownObjects);
+    }
+
+    public void UnloadSelfScene()
+    {
+        SceneManager.UnloadSceneAsync(gameObject.scene);
+    }
+
+    /// <summary>The home screen is the 3D room; every other screen's scene is named after its member.</summary>
+    public static string SceneName(eScene scene)
+    {
+        return scene == eScene.Home ? "1MyHomeScene3D" : scene.ToString();
+    }
+
+    static void Open(eScene scene, LoadSceneMode mode, object[] passDownObjects)
+    {
+        string sceneName = SceneName(scene);
+        UnityAction<Scene, LoadSceneMode> handOver = null;
+        handOver = (loaded, loadMode) =>
+        {
+            if (loaded.name != sceneName)
+            {
+                return;
+            }
+            SceneManager.sceneLoaded -= handOver;
+            foreach (GameObject root in loaded.GetRootGameObjects())
+            {
+                foreach (ViewController screen in root.GetComponents<ViewController>())
+                {
+                    screen.PassDownObject(passDownObjects);
+                }
+            }
+        };
+        SceneManager.sceneLoaded += handOver;
+        SceneManager.LoadScene(sceneName, mode);
+    }
+}

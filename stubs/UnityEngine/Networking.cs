@@ -1,0 +1,88 @@
+// Stand-in for the engine's web requests (UnityWebRequest, DownloadHandlerTexture, WWW): a download URL of the
+// storage replacement answers with the stored file's bytes; any other URL fails with a network error.
+using System;
+using System.Net;
+
+namespace UnityEngine.Networking
+{
+    public class DownloadHandler
+    {
+        public byte[] data { get; internal set; }
+        public string text { get { return data == null ? null : System.Text.Encoding.UTF8.GetString(data); } }
+    }
+
+    public class DownloadHandlerTexture : DownloadHandler
+    {
+        public Texture2D texture
+        {
+            get
+            {
+                var texture = new Texture2D(2, 2);
+                if (data != null) texture.LoadImage(data);
+                return texture;
+            }
+        }
+    }
+
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; }
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        public UnityWebRequest(string url) { this.url = url; }
+        public string url { get; private set; }
+        public DownloadHandler downloadHandler { get; set; }
+        public bool isNetworkError { get; private set; }
+        public bool isHttpError { get { return false; } }
+        public bool isDone { get; private set; }
+        public string error { get; private set; }
+        public long responseCode { get; private set; }
+
+        public static UnityWebRequest Get(string url) { return new UnityWebRequest(url) { downloadHandler = new DownloadHandler() }; }
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            var bytes = Firebase.Backend.Download(url);
+            if (bytes == null)
+            {
+                isNetworkError = true;
+                error = "Cannot resolve destination host";
+            }
+            else
+            {
+                responseCode = 200;
+                if (downloadHandler == null) downloadHandler = new DownloadHandler();
+                downloadHandler.data = bytes;
+            }
+            isDone = true;
+            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            op.Finish();
+            return op;
+        }
+        public UnityWebRequestAsyncOperation Send() { return SendWebRequest(); }
+        public void Dispose() { }
+    }
+}
+
+namespace UnityEngine
+{
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        readonly Networking.UnityWebRequest request;
+        public WWW(string url)
+        {
+            request = new Networking.UnityWebRequest(url) { downloadHandler = new Networking.DownloadHandlerTexture() };
+            request.SendWebRequest();
+        }
+        public override bool keepWaiting { get { return !request.isDone; } }
+        public bool isDone { get { return request.isDone; } }
+        public string error { get { return request.error; } }
+        public byte[] bytes { get { return request.downloadHandler.data; } }
+        public string text { get { return request.downloadHandler.text; } }
+        public Texture2D texture { get { return ((Networking.DownloadHandlerTexture)request.downloadHandler).texture; } }
+        public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
+        public void Dispose() { }
+    }
+}

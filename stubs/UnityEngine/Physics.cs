@@ -1,0 +1,107 @@
+// Stand-in for the engine's physics: bodies and joints record what they are told (no simulation); a raycast
+// answers with the object the host's pointer is over, when its layer is in the mask.
+using System.Collections.Generic;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+    public class Rigidbody : Component
+    {
+        public bool isKinematic { get; set; }
+        public bool useGravity { get; set; } = true;
+        public bool detectCollisions { get; set; } = true;
+        public float mass { get; set; } = 1f;
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public readonly List<Vector3> Forces = new List<Vector3>();
+        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public void MovePosition(Vector3 target) { transform.position = target; }
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { Forces.Add(force); }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+    }
+    public class BoxCollider : Collider { }
+    public class SphereCollider : Collider { }
+    public class CapsuleCollider : Collider { }
+
+    public class Joint : Component
+    {
+        public Rigidbody connectedBody { get; set; }
+        public float breakForce { get; set; } = float.PositiveInfinity;
+    }
+    public class FixedJoint : Joint { }
+
+    public struct ContactPoint
+    {
+        public Vector3 point, normal;
+        public Collider thisCollider, otherCollider;
+    }
+
+    public class Collision
+    {
+        public GameObject gameObject { get; set; }
+        public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
+        public Vector3 relativeVelocity { get; set; }
+        public Collider collider { get { return gameObject == null ? null : gameObject.GetComponent<Collider>(); } }
+        public Transform transform { get { return gameObject == null ? null : gameObject.transform; } }
+        public Rigidbody rigidbody { get { return gameObject == null ? null : gameObject.GetComponent<Rigidbody>(); } }
+        public ContactPoint GetContact(int index) { return contacts[index]; }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
+        public Transform transform { get { return collider == null ? null : collider.transform; } }
+    }
+
+    public struct LayerMask
+    {
+        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "LayerBG" };
+        public int value { get; set; }
+        public static implicit operator int(LayerMask mask) { return mask.value; }
+        public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
+        public static int NameToLayer(string layerName) { return System.Array.IndexOf(names, layerName); }
+        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : string.Empty; }
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (var n in layerNames) { var layer = NameToLayer(n); if (layer >= 0) mask |= 1 << layer; }
+            return mask;
+        }
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = -5;
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            hitInfo = default(RaycastHit);
+            var target = Pointer.Target;
+            if (target == null || !target.activeInHierarchy || (layerMask & (1 << target.layer)) == 0) return false;
+            var collider = target.GetComponent<Collider>();
+            if (collider == null || !collider.enabled) return false;
+            var point = Pointer.WorldPoint ?? target.transform.position;
+            hitInfo = new RaycastHit { point = point, collider = collider, normal = -ray.direction, distance = Vector3.Distance(ray.origin, point) };
+            return true;
+        }
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            return Raycast(ray, out RaycastHit hit, maxDistance, layerMask);
+        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts the game afresh at the splash scene, on the seed's data, and drives it frame by frame.</summary>
+public abstract class GameTest
+{
+    protected GameTest()
+    {
+        GameHost.Start(echo: false);
+    }
+
+    /// <summary>Runs the boot until the home is open.</summary>
+    protected static void Boot()
+    {
+        Until(() => SceneLoaded("1MyHomeScene3D") && !SceneLoaded("Loading"), 10f);
+        GameHost.Frames(2);
+    }
+
+    protected static bool SceneLoaded(string name)
+    {
+        return Enumerable.Range(0, SceneManager.sceneCount).Any(i => SceneManager.GetSceneAt(i).name == name);
+    }
+
+    protected static void Until(Func<bool> condition, float seconds = 5f)
+    {
+        for (float waited = 0f; !condition(); waited += Time.frameDeltaTime)
+        {
+            Assert.True(waited < seconds, "Timed out waiting. Errors: " + string.Join("\n", Engine.Errors));
+            GameHost.Frames(1);
+        }
+    }
+
+    /// <summary>Calls the game and waits for its (success, message) answer.</summary>
+    protected static (bool, string) Answer(Action<Action<bool, string>> call)
+    {
+        (bool, string)? answer = null;
+        Engine.Run(() => call((success, message) => answer = (success, message)));
+        Until(() => answer != null);
+        return answer.Value;
+    }
+
+    protected static void CreateAccount(string email, string password, string username = null)
+    {
+        var created = Answer(done => DBUserMgr.Authentication.CreateAccount(email, password, password, done));
+        Assert.True(created.Item1, created.Item2);
+        if (username != null)
+        {
+            var named = Answer(done => DBUserMgr.Instance.UpdateUsername(done, username));
+            Assert.True(named.Item1, named.Item2);
+        }
+    }
+
+    protected static T Find<T>(string path) where T : Component
+    {
+        return GameHost.Find<T>(path);
+    }
+
+    protected static bool Active(string path)
+    {
+        return GameHost.Find(path) != null;
+    }
+}
