@@ -114,6 +114,8 @@ public static class GameHost
         text.AppendLine("scenes: " + string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)));
         foreach (var go in Engine.AllObjects().Where(o => o.activeInHierarchy))
         {
+            var scale = go.transform.lossyScale;
+            if (scale.x == 0f || scale.y == 0f) continue;
             var path = PathOf(go);
             if (prefix != null && !path.StartsWith(prefix, StringComparison.Ordinal)) continue;
             var parts = new StringBuilder();
@@ -135,9 +137,30 @@ public static class GameHost
         return text.ToString();
     }
 
+    /// <summary>Where the pointer goes: the object at PATH, at its screen point or at the screen point X Y.</summary>
+    static (GameObject, Vector2) PointerAt(string path, string point)
+    {
+        var target = path == null ? Pointer.Target : Find(path);
+        if (path != null && target == null) throw new ArgumentException("No active object at " + path);
+        var xy = point.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        var screen = xy.Length == 2
+            ? new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture))
+            : target == null ? (Vector2)Input.mousePosition : Pointer.ScreenPointOf(target);
+        return (target, screen);
+    }
+
+    public static void Down(string path, string point = "") { var (t, s) = PointerAt(path, point); Pointer.Down(t, s); Frames(1); }
+    public static void Drag(string path, string point = "") { var (t, s) = PointerAt(path, point); Pointer.Drag(t, s); Frames(1); }
+    public static void Up(string path = null, string point = "") { var (t, s) = PointerAt(path, point); Pointer.Up(t, s); Frames(1); }
+    public static void Tap(string path, string point = "")
+    {
+        Down(path, point);
+        Up(path, point);
+    }
+
     /// <summary>
-    /// One command: click PATH | type PATH TEXT | key NAME | wait SECONDS | load SCENE | show [PREFIX] | quit.
-    /// Returns false on quit.
+    /// One command: click PATH | type PATH TEXT | key NAME | wait SECONDS | load SCENE | show [PREFIX] |
+    /// down PATH [X Y] | drag PATH [X Y] | up [PATH [X Y]] | tap PATH [X Y] | quit. Returns false on quit.
     /// </summary>
     public static bool Command(string line)
     {
@@ -145,6 +168,10 @@ public static class GameHost
         string verb = words[0].ToLowerInvariant(), first = words.Length > 1 ? words[1] : null, rest = words.Length > 2 ? words[2] : string.Empty;
         switch (verb)
         {
+            case "down": Down(first, rest); break;
+            case "drag": Drag(first, rest); break;
+            case "up": Up(first, rest); break;
+            case "tap": Tap(first, rest); break;
             case "click": Click(first); break;
             case "type": Type(first, rest); break;
             case "key": Key(first); break;

@@ -12,6 +12,7 @@ public static partial class SceneTable
         Engine.SceneBuilders["Loading"] = Loading;
         Engine.SceneBuilders["StartGame"] = StartGame;
         Engine.SceneBuilders["1MyHomeScene3D"] = MyHome;
+        Engine.SceneBuilders["CreateAccount_PopUp"] = CreateAccountPopUp;
     }
 
     static GameObject Child(GameObject parent, string name, bool active = true)
@@ -73,5 +74,6 @@ public static partial class SceneTable
     static void MyHome()
     {
         new GameObject("MyHome").AddComponent<MyHomeViewController>();
+        TopMenu();
     }
 }

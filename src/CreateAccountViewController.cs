@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Firebase.Database;
-using DB.UserAuthOp;
-using UIWidgets;
 using Newtonsoft.Json;
 
 /// <summary>
