@@ -81,8 +81,16 @@ public static class GameHost
         Frames(1);
     }
 
+    /// <summary>Types into the input field at PATH, or moves the slider there to the value typed.</summary>
     public static void Type(string path, string text)
     {
+        var slider = Find(path)?.GetComponent<Slider>();
+        if (slider != null)
+        {
+            Engine.Run(() => slider.value = float.Parse(text, CultureInfo.InvariantCulture));
+            Frames(1);
+            return;
+        }
         var field = Find<InputField>(path);
         Engine.Run(() =>
         {
@@ -104,7 +112,7 @@ public static class GameHost
     public static void Load(string scene)
     {
         Engine.Run(() => SceneManager.LoadScene(scene));
-        Frames(1);
+        Frames(2);
     }
 
     /// <summary>The screen: each active object with a text, a field, a button, a toggle, a slider or a part-filled image.</summary>

@@ -13,6 +13,10 @@ public static partial class SceneTable
         Engine.SceneBuilders["StartGame"] = StartGame;
         Engine.SceneBuilders["1MyHomeScene3D"] = MyHome;
         Engine.SceneBuilders["CreateAccount_PopUp"] = CreateAccountPopUp;
+        Engine.SceneBuilders["1CreatePetzScene"] = Editor;
+        Engine.SceneBuilders["SelectPet"] = SelectPet;
+        Engine.SceneBuilders["PetClothing_Popup"] = PetClothingPopUp;
+        Engine.SceneBuilders["PurchasePetz"] = PurchasePetz;
     }
 
     static GameObject Child(GameObject parent, string name, bool active = true)

@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using System;
-using UIWidgets;
 using System.Collections.Generic;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System;
-using Common;
 
 public class EditPetAllViewController : ViewController
 {

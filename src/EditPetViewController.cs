@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UIWidgets.Examples;
 
 public class EditPetViewController : MonoBehaviour {
     private Button ButtonDone;

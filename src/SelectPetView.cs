@@ -1,4 +1,3 @@
-using LorveLor.Encoding;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -14,6 +14,8 @@ public class SplashViewController : ViewController
     {
         CreateManager<DBUserMgr>(DBUserMgr.Instance);
         CreateManager<SettingMgr>(SettingMgr.Instance);
+        CreateManager<DBPetMgr>(DBPetMgr.Instance);
+        CreateManager<AudioManager>(AudioManager.Instance);
         SceneManager.LoadScene("Loading", LoadSceneMode.Additive);
         LoadingViewController loading = null;
         while (loading == null)

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -5,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Base of every screen. Each screen is a scene: LoadScene replaces the open screens, LoadPopUpScene opens one over
-/// them, and both hand their objects to the new screen's PassDownObject once it has loaded, before it starts.
+/// them, and both hand their objects to the new screen's PassDownObject once it has loaded and started.
 /// </summary>
 public class ViewController : MonoBehaviour
 {
@@ -36,9 +37,21 @@ public class ViewController : MonoBehaviour
         Open(scene, LoadSceneMode.Additive, passDownObjects);
     }
 
+    /// <summary>For a screen that has no eScene member, such as the pet editor.</summary>
+    public void LoadScene(string sceneName, params object[] passDownObjects)
+    {
+        Open(sceneName, LoadSceneMode.Single, passDownObjects);
+    }
+
     public void UnloadSelfScene()
     {
         SceneManager.UnloadSceneAsync(gameObject.scene);
+    }
+
+    IEnumerator HandOver(object[] passDownObjects)
+    {
+        yield return null;
+        PassDownObject(passDownObjects);
     }
 
     /// <summary>The home screen is the 3D room; every other screen's scene is named after its member.</summary>
@@ -49,7 +62,11 @@ public class ViewController : MonoBehaviour
 
     static void Open(eScene scene, LoadSceneMode mode, object[] passDownObjects)
     {
-        string sceneName = SceneName(scene);
+        Open(SceneName(scene), mode, passDownObjects);
+    }
+
+    static void Open(string sceneName, LoadSceneMode mode, object[] passDownObjects)
+    {
         UnityAction<Scene, LoadSceneMode> handOver = null;
         handOver = (loaded, loadMode) =>
         {
@@ -62,7 +79,7 @@ public class ViewController : MonoBehaviour
             {
                 foreach (ViewController screen in root.GetComponents<ViewController>())
                 {
-                    screen.PassDownObject(passDownObjects);
+                    screen.StartCoroutine(screen.HandOver(passDownObjects));
                 }
             }
         };

@@ -80,6 +80,12 @@ namespace UnityEngine
         }
     }
 
+    public struct Vector2Int
+    {
+        public int x, y;
+        public Vector2Int(int x, int y) { this.x = x; this.y = y; }
+    }
+
     [JsonObject(MemberSerialization.Fields)]
     public struct Vector4
     {

@@ -1,0 +1,7 @@
+/// <summary>
+/// What a notification tells its user about.
+/// </summary>
+public enum eUserNotificationMessageType
+{
+    NewLikePet,
+}
