@@ -28,6 +28,10 @@ public static class GameHost
     {
         Engine.Reset();
         StandInStore.Reset();
+        ProGifManager.Reset();
+        GiphyManager.Reset();
+        MobileMedia.SavedPaths.Clear();
+        UniClipboard.SetText(string.Empty);
         Backend.Disconnect();
         Engine.EchoLog = echo;
         SceneTable.Register();
@@ -133,33 +137,53 @@ public static class GameHost
             var toggle = go.GetComponent<Toggle>();
             var slider = go.GetComponent<Slider>();
             var image = go.GetComponent<Image>();
+            var animator = go.GetComponent<Animator>();
             if (field != null) parts.Append(" [field \"" + field.text + "\"]");
             else if (label != null && label.text.Length > 0 && (go.transform.parent == null || go.transform.parent.GetComponent<InputField>() == null)) parts.Append(" \"" + label.text + "\"");
             if (button != null) parts.Append(button.interactable ? " [button]" : " [button, not interactable]");
             if (toggle != null) parts.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
             if (slider != null) parts.Append(" [slider " + slider.value.ToString("0.00", CultureInfo.InvariantCulture) + "]");
             if (image != null && image.fillAmount < 1f) parts.Append(" [fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]");
+            if (animator != null && animator.Played.Count > 0) parts.Append(" [playing " + animator.CurrentState() + "]");
+            if (go.GetComponent<Rigidbody>() != null) parts.Append(" [at " + go.transform.position.ToString("F1") + "]");
             if (parts.Length > 0) text.AppendLine(path + parts);
         }
         foreach (var label in GUI.Labels) text.AppendLine("[gui] " + label);
         return text.ToString();
     }
 
-    /// <summary>Where the pointer goes: the object at PATH, at its screen point or at the screen point X Y.</summary>
-    static (GameObject, Vector2) PointerAt(string path, string point)
+    /// <summary>
+    /// Where the pointer goes: the object at PATH, at its screen point or at the screen point X Y; on a room object
+    /// the point is also the world point the pointer touches, at the object's depth.
+    /// </summary>
+    static (GameObject, Vector2, Vector3?) PointerAt(string path, string point)
     {
         var target = path == null ? Pointer.Target : Find(path);
         if (path != null && target == null) throw new ArgumentException("No active object at " + path);
         var xy = point.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        var screen = xy.Length == 2
-            ? new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture))
-            : target == null ? (Vector2)Input.mousePosition : Pointer.ScreenPointOf(target);
-        return (target, screen);
+        bool inRoom = target != null && target.GetComponentInParent<Canvas>() == null && Camera.main != null;
+        if (xy.Length != 2)
+            return (target, target == null ? (Vector2)Input.mousePosition : Pointer.ScreenPointOf(target), inRoom ? target.transform.position : (Vector3?)null);
+        var screen = new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+        Vector3? world = null;
+        if (inRoom) world = Camera.main.ScreenToWorldPoint(new Vector3(screen.x, screen.y, target.transform.position.z - Camera.main.transform.position.z));
+        return (target, screen, world);
     }
 
-    public static void Down(string path, string point = "") { var (t, s) = PointerAt(path, point); Pointer.Down(t, s); Frames(1); }
-    public static void Drag(string path, string point = "") { var (t, s) = PointerAt(path, point); Pointer.Drag(t, s); Frames(1); }
-    public static void Up(string path = null, string point = "") { var (t, s) = PointerAt(path, point); Pointer.Up(t, s); Frames(1); }
+    public static void Down(string path, string point = "") { var (t, s, w) = PointerAt(path, point); Pointer.Down(t, s, w); Frames(1); }
+    public static void Drag(string path, string point = "") { var (t, s, w) = PointerAt(path, point); Pointer.Drag(t, s, w); Frames(1); }
+    public static void Up(string path = null, string point = "") { var (t, s, w) = PointerAt(path, point); Pointer.Up(t, s, w); Frames(1); }
+
+    /// <summary>Two objects touch (a collision, or a trigger when either collider is one) until they part.</summary>
+    public static void Touch(string a, string b) { Engine.Touch(FindOrThrow(a), FindOrThrow(b)); Frames(1); }
+    public static void Part(string a, string b) { Engine.Separate(FindOrThrow(a), FindOrThrow(b)); Frames(1); }
+
+    static GameObject FindOrThrow(string path)
+    {
+        var go = Find(path);
+        if (go == null) throw new ArgumentException("No active object at " + path);
+        return go;
+    }
     public static void Tap(string path, string point = "")
     {
         Down(path, point);
@@ -168,7 +192,8 @@ public static class GameHost
 
     /// <summary>
     /// One command: click PATH | type PATH TEXT | key NAME | wait SECONDS | load SCENE | show [PREFIX] |
-    /// down PATH [X Y] | drag PATH [X Y] | up [PATH [X Y]] | tap PATH [X Y] | quit. Returns false on quit.
+    /// down PATH [X Y] | drag PATH [X Y] | up [PATH [X Y]] | tap PATH [X Y] | touch PATH PATH | part PATH PATH |
+    /// quit. Returns false on quit.
     /// </summary>
     public static bool Command(string line)
     {
@@ -180,6 +205,8 @@ public static class GameHost
             case "drag": Drag(first, rest); break;
             case "up": Up(first, rest); break;
             case "tap": Tap(first, rest); break;
+            case "touch": Touch(first, rest); break;
+            case "part": Part(first, rest); break;
             case "click": Click(first); break;
             case "type": Type(first, rest); break;
             case "key": Key(first); break;

@@ -12,7 +12,7 @@ public static partial class SceneTable
     const string PetSheets = "Sprites/samplepetz/puppytest/";
 
     /// <summary>The holders of a pet and the sheet parts each holds.</summary>
-    static readonly Dictionary<string, string[]> PetHolders = new Dictionary<string, string[]>
+    public static readonly Dictionary<string, string[]> PetHolders = new Dictionary<string, string[]>
     {
         { "EarRHolder", new[] { "earR" } },
         { "EarLHolder", new[] { "earL" } },

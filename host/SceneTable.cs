@@ -41,6 +41,7 @@ public static partial class SceneTable
     {
         var splash = new GameObject("Splash").AddComponent<SplashViewController>();
         splash.SpecialTask = new GameObject("SpecialTask").AddComponent<SpecialTaskViewController>();
+        new GameObject("FirebaseUnityEditorHelper").AddComponent<FirebaseUnityEditorHelper>();
     }
 
     static void Loading()
@@ -73,11 +74,8 @@ public static partial class SceneTable
 
         title.SuccessPanel = Child(title.gameObject, "SuccessPanel", false);
         title.SuccessText = Add<Text>(title.SuccessPanel, "SuccessText");
+        TitleDog(title.gameObject, "Dog2D", false);
+        TitleDog(title.gameObject, "Dog2DMirror", true);
     }
 
-    static void MyHome()
-    {
-        new GameObject("MyHome").AddComponent<MyHomeViewController>();
-        TopMenu();
-    }
 }

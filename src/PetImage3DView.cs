@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using DBStructures;
 
 /// <summary>
 /// Poses and skins a pet from its saved data. Each holder gets its saved RectTransform, and each

@@ -56,6 +56,29 @@ public abstract class GameTest
         }
     }
 
+    /// <summary>Publishes a pet for the signed-in user through the game's own call, as the editor does.</summary>
+    protected static int PublishPet(string name, bool male = true)
+    {
+        var holders = SceneTable.PetHolders.Keys.ToDictionary(key => key, key => (RectTransform)new GameObject(key).transform);
+        var pet = OfflinePet.StartEditPet(name, male, "A good pet.", new Texture2D(512, 512), holders);
+        bool? published = null;
+        Engine.Run(() => PetInfo.PublicPet(pet, ok => published = ok));
+        Until(() => published != null);
+        Assert.True(published);
+        return DBPetMgr.Instance.PetCacheWithId.Keys.Max();
+    }
+
+    /// <summary>Boots, makes an account with the named pets, and opens the home signed in.</summary>
+    protected static void HomeWithPets(params string[] pets)
+    {
+        Boot();
+        CreateAccount("pip@example.com", "secret1", "Pip");
+        foreach (var pet in pets) PublishPet(pet);
+        Engine.Run(() => SceneManager.LoadScene("1MyHomeScene3D"));
+        Until(() => GameObject.FindGameObjectsWithTag("Petz").Length == System.Math.Min(3, pets.Length));
+        GameHost.Frames(2);
+    }
+
     protected static T Find<T>(string path) where T : Component
     {
         return GameHost.Find<T>(path);

@@ -70,6 +70,7 @@ namespace UnityEngine.StandIn
                 if (HasCollider(was)) Engine.Message(was, "OnMouseUp");
                 Send(was, EventTriggerType.PointerUp, screen);
                 if (was == Target) Send(was, EventTriggerType.PointerClick, screen);
+                else Send(Target, EventTriggerType.Drop, screen);
             });
         }
 
