@@ -28,6 +28,7 @@ public static class GameHost
     {
         Engine.Reset();
         StandInStore.Reset();
+        UnityEngine.Advertisements.Advertisements.Reset();
         ProGifManager.Reset();
         GiphyManager.Reset();
         MobileMedia.SavedPaths.Clear();

@@ -17,6 +17,7 @@ public static partial class SceneTable
         Engine.SceneBuilders["SelectPet"] = SelectPet;
         Engine.SceneBuilders["PetClothing_Popup"] = PetClothingPopUp;
         Engine.SceneBuilders["PurchasePetz"] = PurchasePetz;
+        Engine.SceneBuilders["Shop_Popup"] = ShopPopUp;
     }
 
     static GameObject Child(GameObject parent, string name, bool active = true)

@@ -5,10 +5,7 @@ using I2.Loc;
 
 using System.Collections.Generic; 
 using System;
-using Coff.Core;
 using UnityEngine.Purchasing;
-using Facebook.Unity;
-using Facebook.MiniJSON;
 using UnityEngine.Purchasing.Security;
 using UnityEngine.Advertisements;
 using UnityEngine.Events;
@@ -344,6 +341,7 @@ public class ShopPopupViewController : ViewController
 		else
 		{
 			Debug.Log("gems not enough, flash the num");
+			openErrorMenu();
 		}
 		
 	}

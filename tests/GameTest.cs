@@ -12,6 +12,9 @@ public abstract class GameTest
 {
     protected GameTest()
     {
+        // Each test is a new run of the game: the statics the game keeps for the length of a run start empty.
+        foreach (var name in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+            typeof(Purchaser).GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         GameHost.Start(echo: false);
     }
 
