@@ -163,14 +163,8 @@ public class AccountTests : GameTest
         Boot();
         CreateAccount("pip@example.com", "secret1");
         var bank = "user-data/bank/" + DBUserMgr.Instance.SelfUserId;
-        (int, int, bool)? result = null;
-        Engine.Run(() => DBUserMgr.Instance.MutateServerBankBalance(50, 3, (c, g, ok) => result = (c, g, ok)));
-        Until(() => result != null);
-        Assert.Equal((50, 3, true), result);
-        result = null;
-        Engine.Run(() => DBUserMgr.Instance.MutateServerBankBalance(-10, -4, (c, g, ok) => result = (c, g, ok)));
-        Until(() => result != null);
-        Assert.Equal((50, 3, false), result);
+        Assert.Equal((50, 3, true), Bank(50, 3));
+        Assert.Equal((50, 3, false), Bank(-10, -4));
         Assert.Equal("{\"coins\":50,\"gems\":3}", Backend.Json(bank));
         Assert.True(DBUserMgr.Instance.IsCoinsEnough(50) && !DBUserMgr.Instance.IsGemsEnough(4));
     }

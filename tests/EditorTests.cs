@@ -25,9 +25,7 @@ public class EditorTests : GameTest
         if (signedIn)
         {
             CreateAccount("pip@example.com", "secret1", "Pip");
-            (int, int, bool)? paid = null;
-            Engine.Run(() => DBUserMgr.Instance.MutateServerBankBalance(coins, 0, (c, g, ok) => paid = (c, g, ok)));
-            Until(() => paid != null);
+            Bank(coins, 0);
             Engine.Run(() => SceneManager.LoadScene("1CreatePetzScene"));
         }
         else

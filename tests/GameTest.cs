@@ -59,6 +59,15 @@ public abstract class GameTest
         }
     }
 
+    /// <summary>Changes the signed-in user's bank through the game's own call; answers (coins, gems, went through).</summary>
+    protected static (int, int, bool) Bank(int coinDelta, int gemDelta)
+    {
+        (int, int, bool)? result = null;
+        Engine.Run(() => DBUserMgr.Instance.MutateServerBankBalance(coinDelta, gemDelta, (c, g, ok) => result = (c, g, ok)));
+        Until(() => result != null);
+        return result.Value;
+    }
+
     /// <summary>Publishes a pet for the signed-in user through the game's own call, as the editor does.</summary>
     protected static int PublishPet(string name, bool male = true)
     {

@@ -164,9 +164,7 @@ public class HomeTests : GameTest
     public void StorageSellsSlotsForCoinsAndRefusesWithoutThem()
     {
         HomeWithPets("Biscuit");
-        (int, int, bool)? paid = null;
-        Engine.Run(() => DBUserMgr.Instance.MutateServerBankBalance(60, 0, (c, g, ok) => paid = (c, g, ok)));
-        Until(() => paid != null);
+        Bank(60, 0);
         GameHost.Click("HomeUI/StorageButton");
         GameHost.Click("HomeUI/Storage/AddPetSlot");
         Assert.Equal("50", Find<Text>("HomeUI/Storage/AddPetSlotPopup/PriceText").text);

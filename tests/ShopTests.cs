@@ -15,9 +15,7 @@ public class ShopTests : GameTest
     {
         Boot();
         CreateAccount("pip@example.com", "secret1", "Pip");
-        (int, int, bool)? paid = null;
-        Engine.Run(() => DBUserMgr.Instance.MutateServerBankBalance(coins, gems, (c, g, ok) => paid = (c, g, ok)));
-        Until(() => paid != null);
+        Bank(coins, gems);
         Engine.Run(() => SceneManager.LoadScene("1CreatePetzScene"));
         Until(() => Active("Editor/MainPage/MainToolTopHolder/ButtonCoin"));
         GameHost.Frames(1);
