@@ -86,9 +86,24 @@ public static class GameHost
         Frames(1);
     }
 
-    /// <summary>Types into the input field at PATH, or moves the slider there to the value typed.</summary>
+    /// <summary>Types into the input field at PATH, moves the slider or scroll view there to the value typed, or
+    /// sets the toggle there ("on" or "off").</summary>
     public static void Type(string path, string text)
     {
+        var toggle = Find(path)?.GetComponent<Toggle>();
+        if (toggle != null)
+        {
+            Engine.Run(() => toggle.isOn = text == "on");
+            Frames(1);
+            return;
+        }
+        var scroll = Find(path)?.GetComponent<ScrollRect>();
+        if (scroll != null)
+        {
+            Engine.Run(() => scroll.verticalNormalizedPosition = float.Parse(text, CultureInfo.InvariantCulture));
+            Frames(1);
+            return;
+        }
         var slider = Find(path)?.GetComponent<Slider>();
         if (slider != null)
         {

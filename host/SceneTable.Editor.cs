@@ -312,16 +312,20 @@ public static partial class SceneTable
         var select = new GameObject("SelectPet").AddComponent<SelectPetViewController>();
         select.ButtonBack = Add<Button>(select.gameObject, "ButtonBack", "BACK");
         select.Transform2SpawnPet = Child(select.gameObject, "PetList").transform;
+        select.PetViewPrefab = SelectPetViewPrefab();
+    }
+
+    /// <summary>A pet to pick from a list: its picture, name and gender, a pick button, and its selected mark.</summary>
+    static GameObject SelectPetViewPrefab()
+    {
         var view = UnityEngine.StandIn.Engine.Prefab(new GameObject("PetView")).AddComponent<SelectPetView>();
         view.ButtonSelectPet = Add<Button>(view.gameObject, "ButtonSelectPet", "CHOOSE");
-        view.ImagePet = Add<Image>(view.gameObject, "ImagePet");
-        view.NamePet = Add<Text>(view.gameObject, "NamePet");
         view.IconMale = Child(view.gameObject, "IconMale", false);
         view.IconFamale = Child(view.gameObject, "IconFamale", false);
         view.SelectedImage = Child(view.gameObject, "SelectedImage", false);
         view.Warning = Add<Text>(view.gameObject, "Warning", "Choose 6 at most").gameObject;
         view.Warning.SetActive(false);
-        select.PetViewPrefab = view.gameObject;
+        return view.gameObject;
     }
 
     static void PetClothingPopUp()
@@ -332,10 +336,24 @@ public static partial class SceneTable
         popup.ItemPrefab = UnityEngine.StandIn.Engine.Prefab(Add<Button>(popup.gameObject, "Item").gameObject);
     }
 
+    /// <summary>The egg shop: the purchase screen, the egg chooser with the wallet, and the base chooser.</summary>
     static void PurchasePetz()
     {
         var purchase = new GameObject("PurchasePetz").AddComponent<PurchasePetzViewController>();
         purchase.ButtonHome = Add<Button>(purchase.gameObject, "ButtonHome", "HOME");
         purchase.ButtonPurchase = Add<Button>(purchase.gameObject, "ButtonPurchase", "CREATE");
+        var eggs = new GameObject("ChooseEggz").AddComponent<ChooseEggzViewController>();
+        eggs.gameObject.AddComponent<BottomPageBarView>();
+        new GameObject("ChooseBase").AddComponent<ChooseBaseViewController>();
+    }
+
+    /// <summary>The pet loader: a back button that tells its opener, and the browser's table.</summary>
+    static void LoadPet()
+    {
+        var loader = new GameObject("LoadPet").AddComponent<LoadPetViewController>();
+        loader.ButtonBack = Add<Button>(loader.gameObject, "ButtonBack", "BACK");
+        loader.TestPetButton = Add<Button>(loader.gameObject, "TestPetButton", "LOAD");
+        loader.BrowserTableView = loader.gameObject.AddComponent<PetBrowserTableViewController>();
+        loader.BrowserTableView.view = Scroller(loader.gameObject, 1200f);
     }
 }

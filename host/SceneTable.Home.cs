@@ -52,9 +52,11 @@ public static partial class SceneTable
     {
         var home = new GameObject("MyHome").AddComponent<MyHomeViewController>();
         TopMenu();
+        HomePage();
         var ui = new GameObject("HomeUI");
         ui.AddComponent<Canvas>();
         home.UserCoins = Add<Text>(ui, "UserCoins", "0");
+        Add<Image>(ui, "Banner").gameObject.AddComponent<WWWDl>();
 
         // The room, seen by the main camera, which also takes the pointer and pans.
         var room = new GameObject("Room");

@@ -18,6 +18,13 @@ public static partial class SceneTable
         Engine.SceneBuilders["PetClothing_Popup"] = PetClothingPopUp;
         Engine.SceneBuilders["PurchasePetz"] = PurchasePetz;
         Engine.SceneBuilders["Shop_Popup"] = ShopPopUp;
+        Engine.SceneBuilders["LoadPet"] = LoadPet;
+        Engine.SceneBuilders["PetBrowser"] = PetBrowser;
+        Engine.SceneBuilders["PetInfo3D"] = PetInfo3D;
+        Engine.SceneBuilders["UserProfile"] = UserProfile;
+        Engine.SceneBuilders["Notification"] = Notifications;
+        Engine.SceneBuilders["Trade"] = Trade;
+        Engine.SceneBuilders["Option"] = Option;
     }
 
     static GameObject Child(GameObject parent, string name, bool active = true)

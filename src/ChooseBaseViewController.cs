@@ -1,11 +1,8 @@
 using System.Collections.Generic;
-using Boomlagoon.JSON;
-using Facebook.Unity;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
-using Database;
 
 /// <summary>
 /// Holds the coin and gem labels, the next-page button, the sliding purchase panel and the paged

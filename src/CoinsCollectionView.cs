@@ -1,5 +1,4 @@
 using UnityEngine;
-using UIWidgets;
 using System.Collections;
 /// <summary>
 /// Coin grid whose cell count is set from outside through SetRarity; it hides itself two seconds

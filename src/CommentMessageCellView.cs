@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UIWidgets;
 using System;
 using I2.Loc;
 using UI;
-using Dissonance;
 
 /// <summary>
 /// Comment row that shows the message, age, likes and reply toggle, and passes user, like and reply

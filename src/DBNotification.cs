@@ -2,11 +2,13 @@ using System.Collections.Generic;
 using Firebase.Database;
 
 /// <summary>
-/// A notification about a pet, written to a user's list under user-data/notification/{userId}; it stays unseen
-/// (lastSeen -1) until the user looks at it.
+/// A notification about a pet (and a comment on it, when CommentId is set), written to a user's list under
+/// user-data/notification/{userId}; it stays unseen (lastSeen -1) until the user looks at it.
 /// </summary>
 public class DBNotification
 {
+    public string CommentId;
+
     readonly PetInfo pet;
     readonly eUserNotificationMessageType messageType;
     readonly string message;
@@ -27,6 +29,7 @@ public class DBNotification
             { "petName", pet.Name },
             { "fromUserId", DBUserMgr.Instance.SelfUserId },
             { "message", message },
+            { "commentId", CommentId },
             { "lastSeen", -1 },
             { "lastUpdate", ServerValue.Timestamp },
         });

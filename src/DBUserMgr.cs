@@ -202,12 +202,23 @@ public class DBUserMgr : MonoBehaviour
         }
         DBRef.UserProfileReference.Child(userId).GetValueAsync().ContinueWith(task =>
         {
-            UserProfile profile = task.IsFaulted || !task.Result.Exists
-                ? new UserProfile { UserId = userId }
-                : JsonConvert.DeserializeObject<UserProfile>(task.Result.GetRawJsonValue());
+            UserProfile profile = ReadProfile(task.IsFaulted ? null : task.Result, userId);
             profileCache[userId] = profile;
             onGetProfile(profile);
         });
+    }
+
+    /// <summary>A profile as stored, its avatar image the icon its avatar string ("RRGGBB;icon") names.</summary>
+    static UserProfile ReadProfile(DataSnapshot snapshot, string userId)
+    {
+        UserProfile profile = snapshot == null || !snapshot.Exists
+            ? new UserProfile { UserId = userId }
+            : JsonConvert.DeserializeObject<UserProfile>(snapshot.GetRawJsonValue());
+        if (!string.IsNullOrEmpty(profile.UserAvatar) && profile.UserAvatar.Contains(";"))
+        {
+            profile.AvatarImage = Resources.Load<Sprite>("Sprites/usericons/" + profile.UserAvatar.Split(';')[1]);
+        }
+        return profile;
     }
 
     /// <summary>Reads the profile and every user-data node of the user who just signed in.</summary>
@@ -222,10 +233,7 @@ public class DBUserMgr : MonoBehaviour
                 return;
             }
             SelfUserId = userId;
-            var profile = read["profile"];
-            SelfUserProfile = profile != null && profile.Exists
-                ? JsonConvert.DeserializeObject<UserProfile>(profile.GetRawJsonValue())
-                : new UserProfile { UserId = userId };
+            SelfUserProfile = ReadProfile(read["profile"], userId);
             profileCache[userId] = SelfUserProfile;
             ReadBank(read["bank"]);
             PetSlots = (int)Number(read["petSlots"]);

@@ -1,8 +1,4 @@
-using EXIT.APIServer.Proj_FC;
-using FarmStoryAPI;
-using KitchenCrazeAPI;
 using UnityEngine;
-using UnityEngine.Experimental.PlayerLoop;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using Dissonance.Context;
 using UnityEngine;
 using UnityEngine.UI;
-using UIWidgets;
-using UIWidgetsSamples;
 using I2.Loc;
 using UI;
 

@@ -1,6 +1,3 @@
-using EXIT.APIGateway.Proj_FC.OpenEntity;
-using RaceofKingAPI;
-using UIWidgets;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -59,9 +56,10 @@ public class HomePageViewController : ViewController
     Animation anim;
 
     /// <summary>
-    /// Takes the tapped scene but does nothing with it.
+    /// Opens the screen the bottom bar's tapped button names.
     /// </summary>
     private void BottomBarLoadScene(eScene clickedScene)
     {
+        LoadScene(clickedScene);
     }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UIWidgets;
 using System;
 
 /// <summary>

@@ -1,6 +1,4 @@
-using Stores;
 using UI;
-using UIWidgets;
 using UnityEngine;
 using UnityEngine.UI;
 

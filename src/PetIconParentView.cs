@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using LorveLor.Encoding;
-using Stores;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -41,6 +39,7 @@ public class PetIconParentView : TableViewCell {
         isInitializationCompleted = true;
 
         for (int i = 0; i < ChildList.Count; i++) {
+            ChildList[i].gameObject.SetActive(false);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using I2.Loc;
 using UI;
-using UIWidgets;
 using UnityEngine;
 using UnityEngine.UI;
 

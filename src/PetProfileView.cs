@@ -1,5 +1,3 @@
-using LorveLor.Encoding;
-using Stores;
 using UI;
 using UnityEngine;
 using UnityEngine.Events;

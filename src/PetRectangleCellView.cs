@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using LorveLor.Encoding;
-using Stores;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -110,6 +108,16 @@ public class PetRectangleCellView : MonoBehaviour {
     Color lastColorOutline = Color.black;
 
     List<GameObject> interfaceGOs;
+
+    /// <summary>Shows a pet on the card: its picture, name and likes.</summary>
+    public void SetPet(PetInfo pet)
+    {
+        PetInfoCache = pet;
+        gameObject.SetActive(true);
+        PetImage64.sprite = pet.DefaultImage;
+        PetName.text = pet.Name;
+        LikeCount.text = pet.TotalLikeCount.ToString();
+    }
     /// <summary>
     /// Each object is added only once; the match is by reference, so a second call with the same
     /// object changes nothing.

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using LorveLor.Encoding;
-using Stores;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -79,6 +79,7 @@ public class TradeAddPetTableViewController : TableViewController
             var idx = cellIndex * itemView.ChildList.Count + i;
             if (idx >= PetList.Count)
                 continue;
+            DBPetMgr.Instance.GetOnePet(PetIdList[idx], itemView.ChildList[i].SetPet, false);
         }
     }
 

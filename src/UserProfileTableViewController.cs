@@ -161,6 +161,7 @@ public class UserProfileTableViewController : TableViewController
             var idx = cellIndex * itemView.ChildList.Count + i;
             if (idx >= PetList.Count)
                 continue;
+            DBPetMgr.Instance.GetOnePet(PetIdList[idx], itemView.ChildList[i].SetPet, false);
         }
     }
 

@@ -13,6 +13,10 @@ public class ViewController : MonoBehaviour
     /// <summary>The screens loaded now, in the order they opened.</summary>
     public static List<ViewController> LoadedPopUpScene = new List<ViewController>();
 
+    /// <summary>The record this screen was opened with. A record handed to a screen opened from here remembers it
+    /// as its PreviousScene, so Back returns here.</summary>
+    protected SceneInfo SceneRecord;
+
     void Awake()
     {
         LoadedPopUpScene.Add(this);
@@ -29,18 +33,38 @@ public class ViewController : MonoBehaviour
 
     public void LoadScene(eScene scene, params object[] passDownObjects)
     {
-        Open(scene, LoadSceneMode.Single, passDownObjects);
+        Open(SceneName(scene), LoadSceneMode.Single, Linked(passDownObjects));
     }
 
     public void LoadPopUpScene(eScene scene, params object[] passDownObjects)
     {
-        Open(scene, LoadSceneMode.Additive, passDownObjects);
+        Open(SceneName(scene), LoadSceneMode.Additive, Linked(passDownObjects));
     }
 
     /// <summary>For a screen that has no eScene member, such as the pet editor.</summary>
     public void LoadScene(string sceneName, params object[] passDownObjects)
     {
-        Open(sceneName, LoadSceneMode.Single, passDownObjects);
+        Open(sceneName, LoadSceneMode.Single, Linked(passDownObjects));
+    }
+
+    /// <summary>Returns to the screen this one was opened from, or home.</summary>
+    public void Back()
+    {
+        SceneInfo previous = SceneRecord == null ? null : SceneRecord.PreviousScene;
+        Open(SceneName(previous == null ? eScene.Home : previous.SceneToLoad), LoadSceneMode.Single, new object[] { previous });
+    }
+
+    object[] Linked(object[] passDownObjects)
+    {
+        foreach (object each in passDownObjects)
+        {
+            var record = each as SceneInfo;
+            if (record != null && record != SceneRecord && record.PreviousScene == null)
+            {
+                record.PreviousScene = SceneRecord;
+            }
+        }
+        return passDownObjects;
     }
 
     public void UnloadSelfScene()
@@ -51,6 +75,13 @@ public class ViewController : MonoBehaviour
     IEnumerator HandOver(object[] passDownObjects)
     {
         yield return null;
+        foreach (object each in passDownObjects)
+        {
+            if (each is SceneInfo)
+            {
+                SceneRecord = (SceneInfo)each;
+            }
+        }
         PassDownObject(passDownObjects);
     }
 
@@ -58,11 +89,6 @@ public class ViewController : MonoBehaviour
     public static string SceneName(eScene scene)
     {
         return scene == eScene.Home ? "1MyHomeScene3D" : scene.ToString();
-    }
-
-    static void Open(eScene scene, LoadSceneMode mode, object[] passDownObjects)
-    {
-        Open(SceneName(scene), mode, passDownObjects);
     }
 
     static void Open(string sceneName, LoadSceneMode mode, object[] passDownObjects)

@@ -4,4 +4,7 @@
 public enum eUserNotificationMessageType
 {
     NewLikePet,
+    NewComment,
+    NewReplyComment,
+    NewLikeComment,
 }

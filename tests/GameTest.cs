@@ -80,6 +80,44 @@ public abstract class GameTest
         return DBPetMgr.Instance.PetCacheWithId.Keys.Max();
     }
 
+    /// <summary>
+    /// Two players, each made in a run of their own: Pip (pets 1 and 2) and Kit (pet 3). The game then starts again
+    /// with Pip signed in, on the home.
+    /// </summary>
+    protected static (string pip, string kit) TwoPlayers()
+    {
+        Boot();
+        CreateAccount("pip@example.com", "secret1", "Pip");
+        var pip = DBUserMgr.Instance.SelfUserId;
+        PublishPet("Biscuit");
+        PublishPet("Mochi", false);
+        GameHost.Restart(false);
+        Boot();
+        CreateAccount("kit@example.com", "secret1", "Kit");
+        var kit = DBUserMgr.Instance.SelfUserId;
+        PublishPet("Pickle");
+        SignInAgain("pip@example.com");
+        return (pip, kit);
+    }
+
+    /// <summary>Starts the game again and signs in as the player, as a second session.</summary>
+    protected static void SignInAgain(string email)
+    {
+        GameHost.Restart(false);
+        Boot();
+        var login = Answer(done => DBUserMgr.Authentication.Login(email, "secret1", done));
+        Assert.True(login.Item1, login.Item2);
+        GameHost.Frames(1);
+    }
+
+    /// <summary>Opens a screen the way the game does, from the screen that is open.</summary>
+    protected static void Open(eScene scene, params object[] records)
+    {
+        Engine.Run(() => ViewController.LoadedPopUpScene.Last().LoadScene(scene, records));
+        Until(() => SceneLoaded(ViewController.SceneName(scene)));
+        GameHost.Frames(3);
+    }
+
     /// <summary>Boots, makes an account with the named pets, and opens the home signed in.</summary>
     protected static void HomeWithPets(params string[] pets)
     {

@@ -143,6 +143,12 @@ namespace UnityEngine
         public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
     }
 
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
+    }
+
     public class AudioClip : Object
     {
         public float length { get { return 0f; } }
@@ -172,6 +178,18 @@ namespace UnityEngine
                 .Select(f => LoadFile(f, typeof(T))).OfType<T>().ToArray();
         }
 
+        /// <summary>A ScriptableObject asset, kept here as JSON: each property sets the field of that name.</summary>
+        static ScriptableObject LoadAsset(Type type, string json)
+        {
+            var asset = ScriptableObject.CreateInstance(type);
+            foreach (var property in Newtonsoft.Json.Linq.JObject.Parse(json).Properties())
+            {
+                var field = type.GetField(property.Name);
+                if (field != null) field.SetValue(asset, property.Value.ToObject(field.FieldType));
+            }
+            return asset;
+        }
+
         static string ExtensionOf(string file) { return Path.GetExtension(file).ToLowerInvariant(); }
         static bool Fits(string file, Type type)
         {
@@ -179,6 +197,7 @@ namespace UnityEngine
             if (type == typeof(TextAsset)) return ext == ".json" || ext == ".txt" || ext == ".bytes";
             if (type == typeof(Texture2D) || type == typeof(Sprite)) return ext == ".png";
             if (type == typeof(AudioClip)) return ext == ".wav" || ext == ".ogg" || ext == ".mp3";
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) return ext == ".json";
             return true;
         }
 
@@ -200,6 +219,7 @@ namespace UnityEngine
                 texture.LoadImage(File.ReadAllBytes(file));
                 asset = texture;
             }
+            else if (typeof(ScriptableObject).IsAssignableFrom(type)) asset = LoadAsset(type, File.ReadAllText(file));
             else if (ext == ".json" || ext == ".txt" || ext == ".bytes") asset = new TextAsset(File.ReadAllText(file));
             else asset = new AudioClip();
             asset.name = assetName;
@@ -216,7 +236,11 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute
+    {
+        public readonly Type m_Type0;
+        public RequireComponent(Type type) { m_Type0 = type; }
+    }
     [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } }
 
     public class YieldInstruction { }

@@ -64,6 +64,7 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
         public void LookAt(Transform target) { }
 
+        public void DetachChildren() { foreach (var child in children.ToArray()) child.SetParent(null, true); }
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
         public void SetParent(Transform newParent, bool worldPositionStays) { Engine.SetParent(this, newParent, worldPositionStays); }
 

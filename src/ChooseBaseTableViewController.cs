@@ -1,0 +1,6 @@
+/// <summary>
+/// The table of pet bases the base chooser pages through.
+/// </summary>
+public class ChooseBaseTableViewController : TableViewController
+{
+}

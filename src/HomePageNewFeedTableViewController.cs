@@ -1,0 +1,6 @@
+/// <summary>
+/// The home page's feed table.
+/// </summary>
+public class HomePageNewFeedTableViewController : TableViewController
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The price tiers of pet bases.
+/// </summary>
+public enum ePriceTier
+{
+}

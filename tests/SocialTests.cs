@@ -1,0 +1,233 @@
+using System;
+using System.Linq;
+using Firebase;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+public class SocialTests : GameTest
+{
+    const string Cards = "PetBrowser/Scroller/Content/";
+
+    static string Text(string path) { return Find<Text>(path).text; }
+    static GameObject[] Cells(string content) { return GameHost.Find(content).transform.Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeSelf).ToArray(); }
+
+    [Fact]
+    public void BrowserListsPublishedPetsNewestFirstWithTheirCardsAndOpensAPetOrItsOwner()
+    {
+        TwoPlayers();
+        GameHost.Click("HomePage/PetBrowserButton");
+        Until(() => Cells(Cards.TrimEnd('/')).Length == 3 && Cells(Cards.TrimEnd('/')).All(c => c.transform.Find("petName").GetComponent<Text>().text != "Loading..."));
+        var cards = Cells(Cards.TrimEnd('/'));
+        Assert.Equal(new[] { "Pickle", "Mochi", "Biscuit" }, cards.Select(c => c.transform.Find("petName").GetComponent<Text>().text));
+        Assert.Equal("Kit", cards[0].transform.Find("OwnerText").GetComponent<Text>().text);
+        Assert.Equal("Petz ID#3", cards[0].transform.Find("PetID").GetComponent<Text>().text);
+        Assert.Equal("0", cards[0].transform.Find("LikeCount").GetComponent<Text>().text);
+        Engine.Run(cards[0].transform.Find("OwnerText").GetComponent<Button>().Press);
+        Until(() => SceneLoaded("UserProfile"));
+        GameHost.Frames(3);
+        Assert.Equal("Kit", Text("UserProfile/UserName"));
+        GameHost.Click("UserProfile/BackButton");
+        Until(() => SceneLoaded("PetBrowser") && Cells(Cards.TrimEnd('/')).Length == 3);
+        GameHost.Frames(3);
+        Engine.Run(Cells(Cards.TrimEnd('/'))[1].transform.Find("PetButton").GetComponent<Button>().Press);
+        Until(() => SceneLoaded("PetInfo3D"));
+        GameHost.Frames(3);
+        Assert.Equal("Mochi", Text("PetInfo3D/Mochi/Displayname"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void LikesCountOncePerUserAreUndoneByUnlikeAndOnlyAnotherOwnerIsNotified()
+    {
+        var (pip, kit) = TwoPlayers();
+        GameHost.Click("HomePage/PetBrowserButton");
+        Until(() => Cells(Cards.TrimEnd('/')).Length == 3 && Cells(Cards.TrimEnd('/')).All(c => c.transform.Find("LikeCount").GetComponent<Text>().text != "--"));
+        var pickle = Cells(Cards.TrimEnd('/'))[0];
+        var like = pickle.transform.Find("LikeButton").GetComponent<Button>();
+        Engine.Run(like.Press);
+        Engine.Run(() => DBPetMgr.Instance.PetCacheWithId[3].LikePet());
+        Until(() => Backend.Json("user-data/likedContent/" + pip + "/3") == "true");
+        GameHost.Frames(2);
+        Assert.Equal("1", Backend.Json("pet/publishedPet/3/likeCount"));
+        Assert.Equal("1", pickle.transform.Find("LikeCount").GetComponent<Text>().text);
+        Assert.Contains("\"type\":\"NewLikePet\"", Backend.Json("user-data/notification/" + kit));
+        Engine.Run(like.Press);
+        Until(() => Backend.Json("user-data/likedContent/" + pip + "/3") == "false");
+        Assert.Equal("0", Backend.Json("pet/publishedPet/3/likeCount"));
+        Engine.Run(Cells(Cards.TrimEnd('/'))[2].transform.Find("LikeButton").GetComponent<Button>().Press);
+        Until(() => Backend.Json("pet/publishedPet/1/likeCount") == "1");
+        Assert.Null(Backend.Json("user-data/notification/" + pip));
+    }
+
+    [Fact]
+    public void PetPageShowsLikesAndCommentsAndPostsRepliesAndLikesThem()
+    {
+        var (pip, kit) = TwoPlayers();
+        DBPetMgr.Instance.GetOnePet(3, pet => { }, false);
+        Until(() => DBPetMgr.Instance.PetCacheWithId.TryGetValue(3, out var p) && p != null);
+        Open(eScene.PetInfo3D, new PetInfoScene(DBPetMgr.Instance.PetCacheWithId[3]));
+        Assert.Equal("0 Favorites", Text("PetInfo3D/Scroller/Content/PetPic(Clone)/LikeCount"));
+        Assert.True(Find<Button>("PetInfo3D/Scroller/Content/PetPic(Clone)/Trade").interactable);
+        Assert.Equal("A good pet.", Text("PetInfo3D/Scroller/Content/Description(Clone)/PetDescription"));
+        GameHost.Click("PetInfo3D/Scroller/Content/PetPic(Clone)/LikeButton");
+        Until(() => Text("PetInfo3D/Scroller/Content/PetPic(Clone)/LikeCount") == "1 Favorite");
+
+        GameHost.Type("PetInfo3D/CommentInput", "So cute!");
+        GameHost.Click("PetInfo3D/SendButton");
+        Until(() => Active("PetInfo3D/Scroller/Content/Comment(Clone)/Message"));
+        Assert.Equal("So cute!", Text("PetInfo3D/Scroller/Content/Comment(Clone)/Message"));
+        Assert.Equal("Pip", Text("PetInfo3D/Scroller/Content/Comment(Clone)/MessageSender"));
+        Assert.Matches("^[0-9]+s$", Text("PetInfo3D/Scroller/Content/Comment(Clone)/PassedSendTime"));
+        Assert.Contains("\"type\":\"NewComment\"", Backend.Json("user-data/notification/" + kit));
+
+        GameHost.Click("PetInfo3D/Scroller/Content/Comment(Clone)/LikeButton");
+        Until(() => Text("PetInfo3D/Scroller/Content/Comment(Clone)/LikeCount") == "1 Like");
+        GameHost.Click("PetInfo3D/Scroller/Content/Comment(Clone)/ReplyButton");
+        Assert.Equal("@Pip ", Find<InputField>("PetInfo3D/CommentInput").text);
+        GameHost.Type("PetInfo3D/CommentInput", "@Pip thanks");
+        GameHost.Click("PetInfo3D/SendButton");
+        Until(() => Active("PetInfo3D/Scroller/Content/Reply(Clone)/Message"));
+        Assert.Equal("@Pip thanks", Text("PetInfo3D/Scroller/Content/Reply(Clone)/Message"));
+        Assert.Equal("Hide Reply", Text("PetInfo3D/Scroller/Content/Comment(Clone)/RepliesCount"));
+        GameHost.Click("PetInfo3D/Scroller/Content/Comment(Clone)/ViewReplies");
+        GameHost.Frames(2);
+        Assert.False(Active("PetInfo3D/Scroller/Content/Reply(Clone)"));
+        Assert.Equal("View Reply (1)", Text("PetInfo3D/Scroller/Content/Comment(Clone)/RepliesCount"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ANotificationAboutACommentOpensThePetPageAtItAndFlashesIt()
+    {
+        var (pip, kit) = TwoPlayers();
+        DBPetMgr.Instance.GetOnePet(1, pet => { }, false);
+        Until(() => DBPetMgr.Instance.PetCacheWithId.TryGetValue(1, out var p) && p != null);
+        Open(eScene.PetInfo3D, new PetInfoScene(DBPetMgr.Instance.PetCacheWithId[1]));
+        for (int i = 0; i < 3; i++)
+        {
+            GameHost.Type("PetInfo3D/CommentInput", "note " + i);
+            GameHost.Click("PetInfo3D/SendButton");
+            GameHost.Wait(1.1f);
+        }
+        SignInAgain("kit@example.com");
+        var comment = Firebase.Database.FirebaseDatabase.DefaultInstance;
+        string firstId = null;
+        Engine.Run(() => DBRef.CommentReference.Child("1").GetValueAsync().ContinueWith(t => firstId = t.Result.Children.First().Key));
+        Until(() => firstId != null);
+        DBPetMgr.Instance.GetOnePet(1, pet => { }, false);
+        Until(() => DBPetMgr.Instance.PetCacheWithId.TryGetValue(1, out var p) && p != null);
+        Open(eScene.PetInfo3D, new PetInfoScene(DBPetMgr.Instance.PetCacheWithId[1]).SetLoadMessageMeta(new UserNotification.CommentMeta { PetId = 1, CommentId = firstId }));
+        GameHost.Wait(1f);
+        var flashed = Engine.AllObjects().Select(g => g.GetComponent<CommentMessageCellView>()).First(c => c != null && c.gameObject.activeInHierarchy && c.CommentCache != null && c.CommentCache.CommentId == firstId);
+        Assert.Equal("note 0", flashed.Message.text);
+        Assert.Contains("IsSetAndPlay", flashed.FlashAnimator.Triggers);
+    }
+
+    [Fact]
+    public void ProfileShowsNameAboutAvatarAndPetsAndTellsOwnFromOthers()
+    {
+        var (pip, kit) = TwoPlayers();
+        Engine.Run(() => Firebase.Database.FirebaseDatabase.DefaultInstance.GetReference("users/" + kit + "/avatar").SetValueAsync("FFB3BA;usericon_1b"));
+        Open(eScene.UserProfile, new UserProfileScene(kit));
+        const string Info = "UserProfile/Scroller/Content/UserInfo(Clone)/";
+        Until(() => Text(Info + "UserCreationCount") == "1");
+        Assert.Equal("Kit", Text("UserProfile/UserName"));
+        Assert.StartsWith("Who is this mysterious Petzian?", Text(Info + "UserDescription"));
+        Assert.Equal("usericon_1b", Find<Image>(Info + "IconButton/UserIcon").sprite.name);
+        Assert.Equal("FOLLOW   (COMING SOON)", Text(Info + "EditProfile/Text"));
+        Assert.False(Find<Button>(Info + "EditProfile").interactable);
+        Assert.Equal("Pickle", Text("UserProfile/Scroller/Content/PetRow(Clone)/Child1/PetName"));
+        Assert.False(Active("UserProfile/Scroller/Content/PetRow(Clone)/Child2"));
+        Open(eScene.UserProfile, new UserProfileScene(pip));
+        Until(() => Text(Info + "UserCreationCount") == "2");
+        Assert.True(Find<Button>(Info + "EditProfile").interactable);
+        Assert.Equal("Mochi", Text("UserProfile/Scroller/Content/PetRow(Clone)/Child2/PetName"));
+    }
+
+    [Fact]
+    public void NotificationsListNewThenSeenAndTradesNewPendingCompleted()
+    {
+        var (pip, kit) = TwoPlayers();
+        Engine.Run(() => DBPetMgr.Instance.GetOnePet(3, pet => pet.LikePet(), false));
+        Until(() => Backend.Json("user-data/notification/" + kit) != null);
+        SignInAgain("kit@example.com");
+        GameHost.Click("HomePage/NotificationButton");
+        Until(() => Active("Notification/Scroller/Content/NotificationItem(Clone)/MessageText"));
+        GameHost.Frames(2);
+        Assert.Equal("NEW", Text("Notification/Scroller/Content/Separator(Clone)/SeparatorText"));
+        Assert.Equal("Pip likes Pickle", Text("Notification/Scroller/Content/NotificationItem(Clone)/MessageText"));
+        GameHost.Click("Notification/BackButton");
+        Until(() => SceneLoaded("1MyHomeScene3D"));
+        GameHost.Frames(2);
+        GameHost.Click("HomePage/NotificationButton");
+        Until(() => Active("Notification/Scroller/Content/Separator(Clone)/SeparatorText"));
+        GameHost.Frames(2);
+        Assert.Equal("SEEN", Text("Notification/Scroller/Content/Separator(Clone)/SeparatorText"));
+
+        Engine.Run(() =>
+        {
+            var trades = Firebase.Database.FirebaseDatabase.DefaultInstance.GetReference("user-data/tradeNotification/" + kit);
+            trades.Child("t1").SetValueAsync(new System.Collections.Generic.Dictionary<string, object> { { "tradeId", "t1" }, { "fromUserId", pip }, { "replyStatus", "Pending" }, { "lastSeen", 5 }, { "lastUpdate", 5 } });
+            trades.Child("t2").SetValueAsync(new System.Collections.Generic.Dictionary<string, object> { { "tradeId", "t2" }, { "fromUserId", pip }, { "replyStatus", "Accepted" }, { "lastSeen", 5 }, { "lastUpdate", 6 } });
+            trades.Child("t3").SetValueAsync(new System.Collections.Generic.Dictionary<string, object> { { "tradeId", "t3" }, { "fromUserId", pip }, { "replyStatus", "Pending" }, { "lastSeen", -1 }, { "lastUpdate", 7 } });
+        });
+        GameHost.Type("Notification/TradeToggle", "on");
+        Until(() => Cells("Notification/Scroller/Content").Length == 6);
+        GameHost.Frames(2);
+        var rows = Cells("Notification/Scroller/Content");
+        Assert.Equal(new[] { "NEW", null, "PENDING", null, "COMPLETED", null },
+            rows.Select(r => r.GetComponent<SeparatorLineCellView>() == null ? null : r.GetComponent<SeparatorLineCellView>().SeparatorText.text));
+        Assert.Equal("Your trade with Pip is done", rows[5].GetComponent<NotificationItemView>().MessageText.text);
+    }
+
+    [Fact]
+    public void HomePageBarOpensScreensAndBackRetracesTheHistory()
+    {
+        TwoPlayers();
+        GameHost.Click("HomePage/PetBrowserButton");
+        Until(() => Cells(Cards.TrimEnd('/')).Length == 3 && Cells(Cards.TrimEnd('/')).All(c => c.transform.Find("petName").GetComponent<Text>().text != "Loading..."));
+        Engine.Run(Cells(Cards.TrimEnd('/'))[0].transform.Find("PetButton").GetComponent<Button>().Press);
+        Until(() => SceneLoaded("PetInfo3D"));
+        GameHost.Frames(3);
+        GameHost.Click("PetInfo3D/BackButton");
+        Until(() => SceneLoaded("PetBrowser"));
+        GameHost.Frames(3);
+        GameHost.Click("PetBrowser/BackButton");
+        Until(() => SceneLoaded("1MyHomeScene3D"));
+        GameHost.Frames(2);
+        GameHost.Click("HomePage/UserProfileButton");
+        Until(() => SceneLoaded("UserProfile"));
+        GameHost.Frames(3);
+        Assert.Equal("Pip", Text("UserProfile/UserName"));
+    }
+
+    [Fact]
+    public void BannerDownloadsItsImageFromStorage()
+    {
+        Boot();
+        var tex = new Texture2D(8, 8);
+        Engine.Run(() => Firebase.Storage.FirebaseStorage.DefaultInstance.GetReference("images/-L-GNUA9TuWZCFGq0sZv.png").PutBytesAsync(tex.EncodeToPNG()));
+        Engine.Run(() => SceneManager.LoadScene("1MyHomeScene3D"));
+        Until(() => Find<Image>("HomeUI/Banner").sprite != null);
+        Assert.Equal(8, Find<Image>("HomeUI/Banner").sprite.texture.width);
+        Assert.Equal(new Vector2(64, 64), ((RectTransform)GameHost.Find("HomeUI/Banner").transform).sizeDelta);
+        Backend.Files.Clear();
+        Engine.Run(() => SceneManager.LoadScene("1MyHomeScene3D"));
+        GameHost.Frames(3);
+        Assert.Null(Find<Image>("HomeUI/Banner").sprite);
+        Assert.Contains("Cannot resolve destination host", Engine.Log);
+    }
+
+    [Theory]
+    [InlineData(0, 0, 45, TimeSpanFormat.LargestUnit, "45s")]
+    [InlineData(2, 3, 0, TimeSpanFormat.LargestUnit, "2d")]
+    [InlineData(2, 3, 5, TimeSpanFormat.Full, "2d 3h 5s")]
+    [InlineData(0, 0, 0, TimeSpanFormat.Full, "0s")]
+    public void CommentAgesAreWritten(int days, int hours, int seconds, TimeSpanFormat format, string text)
+    {
+        Assert.Equal(text, Utility.FormatTimeSpan(new TimeSpan(days, hours, 0, seconds), format));
+    }
+}
