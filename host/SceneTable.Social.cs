@@ -143,6 +143,8 @@ public static partial class SceneTable
         trade.StateText = Add<Text>(root, "StateText");
         trade.MyPets = TradeSide(root, "MyPets");
         trade.TheirPets = TradeSide(root, "TheirPets");
+        trade.AddMyPetButton = Add<Button>(root, "AddMyPetButton", "+ MY PETZ");
+        trade.AddTheirPetButton = Add<Button>(root, "AddTheirPetButton", "+ THEIR PETZ");
         trade.SendButton = Add<Button>(root, "SendButton", "SEND");
         trade.AcceptButton = Add<Button>(root, "AcceptButton", "ACCEPT");
         trade.CounterButton = Add<Button>(root, "CounterButton", "COUNTER");

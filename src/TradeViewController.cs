@@ -27,6 +27,8 @@ public class TradeViewController : ViewController, IClickTrade
     public TradePetCollectionView MyPets;
     public TradePetCollectionView TheirPets;
     public SelectPetListView SelectPets;
+    public Button AddMyPetButton;
+    public Button AddTheirPetButton;
     public Button SendButton;
     public Button AcceptButton;
     public Button CounterButton;
@@ -49,6 +51,8 @@ public class TradeViewController : ViewController, IClickTrade
         AcceptButton.onClick.AddListener(() => Confirm(eOptionButton.TradeAccept, Accept));
         CancelButton.onClick.AddListener(() => Confirm(eOptionButton.TradeCancel, Cancel));
         CounterButton.onClick.AddListener(Counter);
+        AddMyPetButton.onClick.AddListener(() => ChoosePets(Self));
+        AddTheirPetButton.onClick.AddListener(() => ChoosePets(partner));
         BackButton.onClick.AddListener(Back);
     }
 
@@ -68,9 +72,10 @@ public class TradeViewController : ViewController, IClickTrade
             Show();
             return;
         }
+        // LoadTrade can answer again as more of the steps' pets come in; its last answer is whole.
         Trade.LoadTrade(scene.TradeId, loaded =>
         {
-            if (loaded == null || trade != null)
+            if (loaded == null)
             {
                 return;
             }
@@ -99,6 +104,8 @@ public class TradeViewController : ViewController, IClickTrade
         bool open = trade.State == Pending && !editing;
         StateText.text = editing ? "Choose the petz to trade" : trade.State;
         SendButton.gameObject.SetActive(editing);
+        AddMyPetButton.gameObject.SetActive(editing);
+        AddTheirPetButton.gameObject.SetActive(editing);
         AcceptButton.gameObject.SetActive(open && step.ContentReceiver.UserId == Self);
         CounterButton.gameObject.SetActive(open && step.ContentReceiver.UserId == Self);
         CancelButton.gameObject.SetActive(open);
@@ -113,10 +120,14 @@ public class TradeViewController : ViewController, IClickTrade
     /// <summary>A pet of a side being edited opens the list of its owner's pets to choose from.</summary>
     public void OnClickPet(PetInfo pet, string ownerId)
     {
-        if (!editing)
+        if (editing)
         {
-            return;
+            ChoosePets(ownerId);
         }
+    }
+
+    void ChoosePets(string ownerId)
+    {
         SelectPets.gameObject.SetActive(true);
         SelectPets.SetData(this, ownerId == Self ? MyPets : TheirPets, ownerId == Self ? Mine.PetList : Theirs.PetList, ownerId);
     }

@@ -271,12 +271,12 @@ public class EditorTests : GameTest
         GameHost.Click("CreateAccount/NamePanel/SetName");
         Until(() => SceneLoaded("1MyHomeScene3D"));
         var uid = DBUserMgr.Instance.SelfUserId;
-        Assert.Contains("\"name\":\"Biscuit\"", Backend.Json("pet/publishedPet/1"));
-        Assert.Contains("\"currentOwner\":\"" + uid + "\"", Backend.Json("pet/publishedPet/1"));
-        Assert.NotNull(Backend.Json("pet/publishedPet/1/creationTime"));
-        Assert.NotNull(Backend.Json("pet/petAvailability/1"));
-        Assert.Equal("0", Backend.Json("user-data/petCollection/" + uid + "/petIdList/1"));
-        Assert.True(Backend.Files.ContainsKey("PetSprite/1.png"));
+        Assert.Contains("\"name\":\"Biscuit\"", Backend.Json("pet/publishedPet/1001"));
+        Assert.Contains("\"currentOwner\":\"" + uid + "\"", Backend.Json("pet/publishedPet/1001"));
+        Assert.NotNull(Backend.Json("pet/publishedPet/1001/creationTime"));
+        Assert.NotNull(Backend.Json("pet/petAvailability/1001"));
+        Assert.Equal("0", Backend.Json("user-data/petCollection/" + uid + "/petIdList/1001"));
+        Assert.True(Backend.Files.ContainsKey("PetSprite/1001.png"));
         Assert.False(PlayerPrefs.HasKey("OfflinePetDraft"));
         Assert.Empty(Engine.Errors);
     }

@@ -81,7 +81,7 @@ public abstract class GameTest
     }
 
     /// <summary>
-    /// Two players, each made in a run of their own: Pip (pets 1 and 2) and Kit (pet 3). The game then starts again
+    /// Two players, each made in a run of their own: Pip (pets 1001 and 1002) and Kit (pet 1003). The game then starts again
     /// with Pip signed in, on the home.
     /// </summary>
     protected static (string pip, string kit) TwoPlayers()
@@ -108,6 +108,15 @@ public abstract class GameTest
         var login = Answer(done => DBUserMgr.Authentication.Login(email, "secret1", done));
         Assert.True(login.Item1, login.Item2);
         GameHost.Frames(1);
+    }
+
+    /// <summary>Reads a published pet through the game's pet cache.</summary>
+    protected static PetInfo PublishedPet(int petId)
+    {
+        PetInfo pet = null;
+        Engine.Run(() => DBPetMgr.Instance.GetOnePet(petId, read => pet = read, false));
+        Until(() => pet != null);
+        return pet;
     }
 
     /// <summary>Opens a screen the way the game does, from the screen that is open.</summary>

@@ -19,7 +19,7 @@ public class HomeTests : GameTest
     {
         HomeWithPets("Biscuit", "Mochi");
         Assert.Equal("Biscuit", Find<Text>("Room/Biscuit/Displayname").text);
-        Assert.Equal(1, Ai("Biscuit").petInfo.PetId);
+        Assert.Equal(1001, Ai("Biscuit").petInfo.PetId);
         var start = Ai("Mochi").transform.position;
         GameHost.Wait(12f);
         var played = Find<Animator>("Room/Mochi/Sprite").Played;

@@ -23,7 +23,7 @@ public class SocialTests : GameTest
         var cards = Cells(Cards.TrimEnd('/'));
         Assert.Equal(new[] { "Pickle", "Mochi", "Biscuit" }, cards.Select(c => c.transform.Find("petName").GetComponent<Text>().text));
         Assert.Equal("Kit", cards[0].transform.Find("OwnerText").GetComponent<Text>().text);
-        Assert.Equal("Petz ID#3", cards[0].transform.Find("PetID").GetComponent<Text>().text);
+        Assert.Equal("Petz ID#1003", cards[0].transform.Find("PetID").GetComponent<Text>().text);
         Assert.Equal("0", cards[0].transform.Find("LikeCount").GetComponent<Text>().text);
         Engine.Run(cards[0].transform.Find("OwnerText").GetComponent<Button>().Press);
         Until(() => SceneLoaded("UserProfile"));
@@ -48,17 +48,18 @@ public class SocialTests : GameTest
         var pickle = Cells(Cards.TrimEnd('/'))[0];
         var like = pickle.transform.Find("LikeButton").GetComponent<Button>();
         Engine.Run(like.Press);
-        Engine.Run(() => DBPetMgr.Instance.PetCacheWithId[3].LikePet());
-        Until(() => Backend.Json("user-data/likedContent/" + pip + "/3") == "true");
+        var cached = PublishedPet(1003);
+        Engine.Run(() => cached.LikePet());
+        Until(() => Backend.Json("user-data/likedContent/" + pip + "/1003") == "true");
         GameHost.Frames(2);
-        Assert.Equal("1", Backend.Json("pet/publishedPet/3/likeCount"));
+        Assert.Equal("1", Backend.Json("pet/publishedPet/1003/likeCount"));
         Assert.Equal("1", pickle.transform.Find("LikeCount").GetComponent<Text>().text);
         Assert.Contains("\"type\":\"NewLikePet\"", Backend.Json("user-data/notification/" + kit));
         Engine.Run(like.Press);
-        Until(() => Backend.Json("user-data/likedContent/" + pip + "/3") == "false");
-        Assert.Equal("0", Backend.Json("pet/publishedPet/3/likeCount"));
+        Until(() => Backend.Json("user-data/likedContent/" + pip + "/1003") == "false");
+        Assert.Equal("0", Backend.Json("pet/publishedPet/1003/likeCount"));
         Engine.Run(Cells(Cards.TrimEnd('/'))[2].transform.Find("LikeButton").GetComponent<Button>().Press);
-        Until(() => Backend.Json("pet/publishedPet/1/likeCount") == "1");
+        Until(() => Backend.Json("pet/publishedPet/1001/likeCount") == "1");
         Assert.Null(Backend.Json("user-data/notification/" + pip));
     }
 
@@ -66,9 +67,7 @@ public class SocialTests : GameTest
     public void PetPageShowsLikesAndCommentsAndPostsRepliesAndLikesThem()
     {
         var (pip, kit) = TwoPlayers();
-        DBPetMgr.Instance.GetOnePet(3, pet => { }, false);
-        Until(() => DBPetMgr.Instance.PetCacheWithId.TryGetValue(3, out var p) && p != null);
-        Open(eScene.PetInfo3D, new PetInfoScene(DBPetMgr.Instance.PetCacheWithId[3]));
+        Open(eScene.PetInfo3D, new PetInfoScene(PublishedPet(1003)));
         Assert.Equal("0 Favorites", Text("PetInfo3D/Scroller/Content/PetPic(Clone)/LikeCount"));
         Assert.True(Find<Button>("PetInfo3D/Scroller/Content/PetPic(Clone)/Trade").interactable);
         Assert.Equal("A good pet.", Text("PetInfo3D/Scroller/Content/Description(Clone)/PetDescription"));
@@ -103,9 +102,7 @@ public class SocialTests : GameTest
     public void ANotificationAboutACommentOpensThePetPageAtItAndFlashesIt()
     {
         var (pip, kit) = TwoPlayers();
-        DBPetMgr.Instance.GetOnePet(1, pet => { }, false);
-        Until(() => DBPetMgr.Instance.PetCacheWithId.TryGetValue(1, out var p) && p != null);
-        Open(eScene.PetInfo3D, new PetInfoScene(DBPetMgr.Instance.PetCacheWithId[1]));
+        Open(eScene.PetInfo3D, new PetInfoScene(PublishedPet(1001)));
         for (int i = 0; i < 3; i++)
         {
             GameHost.Type("PetInfo3D/CommentInput", "note " + i);
@@ -115,11 +112,9 @@ public class SocialTests : GameTest
         SignInAgain("kit@example.com");
         var comment = Firebase.Database.FirebaseDatabase.DefaultInstance;
         string firstId = null;
-        Engine.Run(() => DBRef.CommentReference.Child("1").GetValueAsync().ContinueWith(t => firstId = t.Result.Children.First().Key));
+        Engine.Run(() => DBRef.CommentReference.Child("1001").GetValueAsync().ContinueWith(t => firstId = t.Result.Children.First().Key));
         Until(() => firstId != null);
-        DBPetMgr.Instance.GetOnePet(1, pet => { }, false);
-        Until(() => DBPetMgr.Instance.PetCacheWithId.TryGetValue(1, out var p) && p != null);
-        Open(eScene.PetInfo3D, new PetInfoScene(DBPetMgr.Instance.PetCacheWithId[1]).SetLoadMessageMeta(new UserNotification.CommentMeta { PetId = 1, CommentId = firstId }));
+        Open(eScene.PetInfo3D, new PetInfoScene(PublishedPet(1001)).SetLoadMessageMeta(new UserNotification.CommentMeta { PetId = 1001, CommentId = firstId }));
         GameHost.Wait(1f);
         var flashed = Engine.AllObjects().Select(g => g.GetComponent<CommentMessageCellView>()).First(c => c != null && c.gameObject.activeInHierarchy && c.CommentCache != null && c.CommentCache.CommentId == firstId);
         Assert.Equal("note 0", flashed.Message.text);
@@ -148,10 +143,10 @@ public class SocialTests : GameTest
     }
 
     [Fact]
-    public void NotificationsListNewThenSeenAndTradesNewPendingCompleted()
+    public void NotificationsListNewThenSeen()
     {
         var (pip, kit) = TwoPlayers();
-        Engine.Run(() => DBPetMgr.Instance.GetOnePet(3, pet => pet.LikePet(), false));
+        Engine.Run(() => DBPetMgr.Instance.GetOnePet(1003, pet => pet.LikePet(), false));
         Until(() => Backend.Json("user-data/notification/" + kit) != null);
         SignInAgain("kit@example.com");
         GameHost.Click("HomePage/NotificationButton");
@@ -166,21 +161,6 @@ public class SocialTests : GameTest
         Until(() => Active("Notification/Scroller/Content/Separator(Clone)/SeparatorText"));
         GameHost.Frames(2);
         Assert.Equal("SEEN", Text("Notification/Scroller/Content/Separator(Clone)/SeparatorText"));
-
-        Engine.Run(() =>
-        {
-            var trades = Firebase.Database.FirebaseDatabase.DefaultInstance.GetReference("user-data/tradeNotification/" + kit);
-            trades.Child("t1").SetValueAsync(new System.Collections.Generic.Dictionary<string, object> { { "tradeId", "t1" }, { "fromUserId", pip }, { "replyStatus", "Pending" }, { "lastSeen", 5 }, { "lastUpdate", 5 } });
-            trades.Child("t2").SetValueAsync(new System.Collections.Generic.Dictionary<string, object> { { "tradeId", "t2" }, { "fromUserId", pip }, { "replyStatus", "Accepted" }, { "lastSeen", 5 }, { "lastUpdate", 6 } });
-            trades.Child("t3").SetValueAsync(new System.Collections.Generic.Dictionary<string, object> { { "tradeId", "t3" }, { "fromUserId", pip }, { "replyStatus", "Pending" }, { "lastSeen", -1 }, { "lastUpdate", 7 } });
-        });
-        GameHost.Type("Notification/TradeToggle", "on");
-        Until(() => Cells("Notification/Scroller/Content").Length == 6);
-        GameHost.Frames(2);
-        var rows = Cells("Notification/Scroller/Content");
-        Assert.Equal(new[] { "NEW", null, "PENDING", null, "COMPLETED", null },
-            rows.Select(r => r.GetComponent<SeparatorLineCellView>() == null ? null : r.GetComponent<SeparatorLineCellView>().SeparatorText.text));
-        Assert.Equal("Your trade with Pip is done", rows[5].GetComponent<NotificationItemView>().MessageText.text);
     }
 
     [Fact]

@@ -85,7 +85,8 @@ namespace Firebase.Database
                 if (!parents[i].HasValues) parents[i - 1].Remove(path[i - 1]);
         }
 
-        internal static string Json(JToken token) { return token == null ? null : token.ToString(Formatting.None); }
+        /// <summary>The stored JSON as the SDK hands it out: objects that read as lists are written as arrays.</summary>
+        internal static string Json(JToken token) { return token == null ? null : JsonConvert.SerializeObject(ToValue(token)); }
 
         internal string NewPushKey()
         {
@@ -173,14 +174,14 @@ namespace Firebase.Database
         }
 
         /// <summary>The stored JSON in the SDK's shapes: objects as dictionaries, or as lists when their keys are
-        /// mostly the indexes 0..n; integers as long, other numbers as double.</summary>
+        /// more than half the indexes 0..n; integers as long, other numbers as double.</summary>
         internal static object ToValue(JToken token)
         {
             if (token == null) return null;
             if (token is JObject obj)
             {
                 var indexes = obj.Properties().Select(p => IsIndex(p.Name) ? int.Parse(p.Name, CultureInfo.InvariantCulture) : -1).ToList();
-                if (indexes.Count > 0 && indexes.All(i => i >= 0) && indexes.Max() < 2 * indexes.Count)
+                if (indexes.Count > 0 && indexes.All(i => i >= 0) && 2 * indexes.Count > indexes.Max() + 1)
                 {
                     var list = new List<object>(new object[indexes.Max() + 1]);
                     foreach (var p in obj.Properties()) list[int.Parse(p.Name, CultureInfo.InvariantCulture)] = ToValue(p.Value);
