@@ -344,6 +344,17 @@ public class EditorTests : GameTest
     }
 
     [Fact]
+    public void EggScreenShowsTheWallet()
+    {
+        Boot();
+        CreateAccount("pip@example.com", "secret1", "Pip");
+        Bank(50, 3);
+        GameHost.Load("PurchasePetz");
+        Assert.Equal("50", Find<Text>("ChooseEggz/UserCoins").text);
+        Assert.Equal("3", Find<Text>("ChooseEggz/UserGems").text);
+    }
+
+    [Fact]
     public void PurchaseScreenGoesHomeOrToTheEditor()
     {
         Boot();
