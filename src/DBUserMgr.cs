@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Firebase.Auth;
 using Firebase.Database;
 using Newtonsoft.Json;
@@ -56,8 +57,8 @@ public class DBUserMgr : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds both amounts to the bank in one server transaction, refused when either would go below zero; the
-    /// callback gets the balance after it and whether it went through.
+    /// Changes the signed-in user's bank (ChangeBank); the callback gets the balance after it and whether it went
+    /// through.
     /// </summary>
     public void MutateServerBankBalance(int coinDelta, int gemDelta, Action<int, int, bool> onFinish)
     {
@@ -66,7 +67,21 @@ public class DBUserMgr : MonoBehaviour
             onFinish?.Invoke(Coins, Gems, false);
             return;
         }
-        SelfData("bank").RunTransaction(data =>
+        ChangeBank(SelfUserId, coinDelta, gemDelta).ContinueWith(task =>
+        {
+            bool isEnough = !task.IsFaulted && !task.IsCanceled;
+            if (isEnough)
+            {
+                ReadBank(task.Result);
+            }
+            onFinish?.Invoke(Coins, Gems, isEnough);
+        });
+    }
+
+    /// <summary>Adds both amounts to a user's bank in one server transaction, aborted when either would go below zero.</summary>
+    public static Task<DataSnapshot> ChangeBank(string userId, int coinDelta, int gemDelta)
+    {
+        return DBRef.UserDataReference.Child("bank/" + userId).RunTransaction(data =>
         {
             var bank = data.Value as Dictionary<string, object> ?? new Dictionary<string, object>();
             long coins = (bank.ContainsKey("coins") ? Convert.ToInt64(bank["coins"]) : 0L) + coinDelta;
@@ -77,14 +92,6 @@ public class DBUserMgr : MonoBehaviour
             }
             data.Value = new Dictionary<string, object> { { "coins", coins }, { "gems", gems } };
             return TransactionResult.Success(data);
-        }).ContinueWith(task =>
-        {
-            bool isEnough = !task.IsFaulted && !task.IsCanceled;
-            if (isEnough)
-            {
-                ReadBank(task.Result);
-            }
-            onFinish?.Invoke(Coins, Gems, isEnough);
         });
     }
 

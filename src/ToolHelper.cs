@@ -98,22 +98,15 @@ public class ToolHelper
         return layer == Layer.Body || (layer == Layer.Shadow && shadowOff);
     }
 
-    IEnumerable<Vector2Int> PartPixels()
+    static IEnumerable<Vector2Int> PartPixels()
     {
-        foreach (string[] rects in PartRects.Values)
-        {
-            foreach (string rectName in rects)
-            {
-                RectFloat rect = RectOf(rectName);
-                for (int y = (int)rect.bodY; y < rect.bodY + rect.bodH; y++)
-                {
-                    for (int x = (int)rect.bodX; x < rect.bodX + rect.bodW; x++)
-                    {
-                        yield return new Vector2Int(x, y);
-                    }
-                }
-            }
-        }
+        return PartRects.Values.SelectMany(rects => rects).SelectMany(RectPixels);
+    }
+
+    static IEnumerable<Vector2Int> RectPixels(string rectName)
+    {
+        RectFloat rect = RectOf(rectName);
+        return BoxPixels((int)rect.bodX, (int)rect.bodY, (int)rect.bodW, (int)rect.bodH);
     }
 
     public void startRecord()
@@ -325,21 +318,9 @@ public class ToolHelper
         int best = 0, bestScore = -1;
         for (int version = 0; SheetSize * (version + 1) <= library.width; version++)
         {
-            int score = 0;
-            foreach (string rectName in PartRects[part])
-            {
-                RectFloat rect = RectOf(rectName);
-                for (int y = (int)rect.bodY; y < rect.bodY + rect.bodH; y++)
-                {
-                    for (int x = (int)rect.bodX; x < rect.bodX + rect.bodW; x++)
-                    {
-                        if ((picture.GetPixel(x, y).a > 0.5f) == (library.GetPixel(SheetSize * version + x, y).a > 0.5f))
-                        {
-                            score++;
-                        }
-                    }
-                }
-            }
+            int offset = SheetSize * version;
+            int score = PartRects[part].SelectMany(RectPixels)
+                .Count(p => (picture.GetPixel(p.x, p.y).a > 0.5f) == (library.GetPixel(offset + p.x, p.y).a > 0.5f));
             if (score > bestScore)
             {
                 best = version;

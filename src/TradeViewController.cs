@@ -97,8 +97,12 @@ public class TradeViewController : ViewController, IClickTrade
 
     void Show()
     {
-        partner = Theirs.UserId;
-        DBUserMgr.Instance.GetUserProfileWithUserId(partner, user => TitleText.text = "Trade with " + user.Username, false);
+        if (partner != Theirs.UserId)
+        {
+            partner = Theirs.UserId;
+            DBUserMgr.Instance.GetUserProfileWithUserId(partner, user => TitleText.text = "Trade with " + user.Username, false);
+            ShowPartnerPets();
+        }
         MyPets.SetPetList(Mine.PetList, Self, editing);
         TheirPets.SetPetList(Theirs.PetList, partner, editing);
         bool open = trade.State == Pending && !editing;
@@ -109,6 +113,11 @@ public class TradeViewController : ViewController, IClickTrade
         AcceptButton.gameObject.SetActive(open && step.ContentReceiver.UserId == Self);
         CounterButton.gameObject.SetActive(open && step.ContentReceiver.UserId == Self);
         CancelButton.gameObject.SetActive(open);
+    }
+
+    /// <summary>The partner's pets, read again once a trade has ended, as an accepted one changes them.</summary>
+    void ShowPartnerPets()
+    {
         DBPetMgr.Instance.GetOwnedPet(partner, petIds => GetComponent<TradeAddPetTableViewController>().SetDataList(petIds.Select(id => new PetInfo_old()).ToList(), petIds), true);
     }
 
@@ -226,6 +235,7 @@ public class TradeViewController : ViewController, IClickTrade
             {
                 trade.State = state;
                 Show();
+                ShowPartnerPets();
             });
         });
     }
@@ -268,15 +278,6 @@ public class TradeViewController : ViewController, IClickTrade
             DBUserMgr.Instance.MutateServerBankBalance(coins, gems, null);
             return;
         }
-        DBRef.UserDataReference.Child("bank/" + userId).RunTransaction(data =>
-        {
-            var bank = data.Value as Dictionary<string, object> ?? new Dictionary<string, object>();
-            data.Value = new Dictionary<string, object>
-            {
-                { "coins", (bank.ContainsKey("coins") ? (long)bank["coins"] : 0L) + coins },
-                { "gems", (bank.ContainsKey("gems") ? (long)bank["gems"] : 0L) + gems },
-            };
-            return TransactionResult.Success(data);
-        });
+        DBUserMgr.ChangeBank(userId, coins, gems);
     }
 }

@@ -49,11 +49,11 @@ namespace Firebase.Database
         /// <summary>Writes a node (null deletes it) and tells the listeners whose data changed.</summary>
         internal void Write(string[] path, JToken value)
         {
-            var before = listening.Select(q => Json(Read(q.path))).ToList();
+            var before = listening.Select(q => Read(q.path)?.DeepClone()).ToList();
             Put(path, value);
             var listeners = listening.ToList();
             for (int i = 0; i < listeners.Count; i++)
-                if (before[i] != Json(Read(listeners[i].path))) listeners[i].Notify();
+                if (!JToken.DeepEquals(before[i], Read(listeners[i].path))) listeners[i].Notify();
         }
 
         void Put(string[] path, JToken value)
