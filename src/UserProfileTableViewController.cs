@@ -159,6 +159,7 @@ public class UserProfileTableViewController : TableViewController
         for (int i = 0; i < itemView.ChildList.Count; i++)
         {
             var idx = cellIndex * itemView.ChildList.Count + i;
+            itemView.ChildList[i].gameObject.SetActive(false);
             if (idx >= PetList.Count)
                 continue;
             DBPetMgr.Instance.GetOnePet(PetIdList[idx], itemView.ChildList[i].SetPet, false);

@@ -64,13 +64,13 @@ public class TradeTests : GameTest
     public void TradeIsSentReviewedAndAcceptedSwappingOwnersAndCollections()
     {
         var (pip, kit) = TwoPlayers();
-        OfferFor(1003, "Biscuit");
-        Assert.Equal(new[] { "Biscuit" }, Names("MyPets"));
+        OfferFor(1003, "Biscuit", "Mochi");
+        Assert.Equal(new[] { "Biscuit", "Mochi" }, Names("MyPets"));
         Assert.Equal(new[] { "Pickle" }, Names("TheirPets"));
         var tradeId = TradeId(pip);
         Assert.Contains("\"replyStatus\":\"Waiting\"", Backend.Json("user-data/tradeNotification/" + pip + "/" + tradeId));
         Assert.Contains("\"replyStatus\":\"Pending\"", Backend.Json("user-data/tradeNotification/" + kit + "/" + tradeId));
-        Assert.Contains("\"petIdList\":[1001]", Backend.Json("trade/record"));
+        Assert.Contains("\"petIdList\":[1001,1002]", Backend.Json("trade/record"));
 
         SignInAgain("kit@example.com");
         GameHost.Click("HomePage/NotificationButton");
@@ -84,11 +84,15 @@ public class TradeTests : GameTest
         Until(() => SceneLoaded("Trade") && Names("TheirPets").Length > 0);
         GameHost.Frames(2);
         Assert.Equal(new[] { "Pickle" }, Names("MyPets"));
-        Assert.Equal(new[] { "Biscuit" }, Names("TheirPets"));
+        Assert.Equal(new[] { "Biscuit", "Mochi" }, Names("TheirPets"));
         Assert.Equal("Biscuit", Text("Trade/Scroller/Content/PetRow(Clone)/Child1/PetName"));
         Confirm("AcceptButton");
         Until(() => Text("Trade/StateText") == "Accepted");
+        GameHost.Frames(2);
+        Assert.Equal("Pickle", Text("Trade/Scroller/Content/PetRow(Clone)/Child1/PetName"));
+        Assert.False(Active("Trade/Scroller/Content/PetRow(Clone)/Child2"));
         Assert.Equal(kit, Owner(1001));
+        Assert.Equal(kit, Owner(1002));
         Assert.Equal(pip, Owner(1003));
         Assert.Equal("0", Backend.Json("user-data/petCollection/" + kit + "/petIdList/1001"));
         Assert.Null(Backend.Json("user-data/petCollection/" + kit + "/petIdList/1003"));
