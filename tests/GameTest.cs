@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -141,6 +142,17 @@ public abstract class GameTest
     protected static T Find<T>(string path) where T : Component
     {
         return GameHost.Find<T>(path);
+    }
+
+    protected static string Text(string path)
+    {
+        return Find<Text>(path).text;
+    }
+
+    /// <summary>The active rows of a list.</summary>
+    protected static GameObject[] Cells(string content)
+    {
+        return GameHost.Find(content).transform.Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeSelf).ToArray();
     }
 
     protected static bool Active(string path)

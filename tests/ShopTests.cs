@@ -24,7 +24,6 @@ public class ShopTests : GameTest
         GameHost.Frames(2);
     }
 
-    static string Text(string path) { return Find<Text>(path).text; }
 
     [Fact]
     public void ShopShowsTheWalletAndClosingCallsBackSoTheEditorRefreshes()

@@ -11,8 +11,6 @@ public class SocialTests : GameTest
 {
     const string Cards = "PetBrowser/Scroller/Content/";
 
-    static string Text(string path) { return Find<Text>(path).text; }
-    static GameObject[] Cells(string content) { return GameHost.Find(content).transform.Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeSelf).ToArray(); }
 
     [Fact]
     public void BrowserListsPublishedPetsNewestFirstWithTheirCardsAndOpensAPetOrItsOwner()

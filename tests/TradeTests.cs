@@ -7,7 +7,6 @@ using Xunit;
 
 public class TradeTests : GameTest
 {
-    static string Text(string path) { return Find<Text>(path).text; }
     static string[] Names(string side)
     {
         return GameHost.Find("Trade/" + side + "/Grid").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf)
@@ -113,20 +112,15 @@ public class TradeTests : GameTest
         Confirm("AcceptButton");
         Until(() => Text("Trade/StateText") == "Accepted");
         Open(eScene.Notification, new NotificationScene { IsTradeNotification = true });
-        Until(() => Cells().Length == 3);
+        Until(() => Cells("Notification/Scroller/Content").Length == 3);
         OfferFor(1002, "Biscuit");
         Open(eScene.Notification, new NotificationScene { IsTradeNotification = true });
-        Until(() => Cells().Length == 6);
+        Until(() => Cells("Notification/Scroller/Content").Length == 6);
         GameHost.Frames(2);
-        var rows = Cells();
+        var rows = Cells("Notification/Scroller/Content");
         Assert.Equal(new[] { "NEW", null, "PENDING", null, "COMPLETED", null },
             rows.Select(r => r.GetComponent<SeparatorLineCellView>() == null ? null : r.GetComponent<SeparatorLineCellView>().SeparatorText.text));
         Assert.Equal("Your trade with Pip is done", rows[5].GetComponent<NotificationItemView>().MessageText.text);
-    }
-
-    static GameObject[] Cells()
-    {
-        return GameHost.Find("Notification/Scroller/Content").transform.Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeSelf).ToArray();
     }
 
     [Fact]
