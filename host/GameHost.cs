@@ -1,6 +1,7 @@
 // The engine's part of the game's start: the frame loop on a simulated clock, and the player's commands.
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Firebase;
@@ -27,6 +28,7 @@ public static class GameHost
     public static void Restart(bool echo = true)
     {
         Engine.Reset();
+        if (dataFolder != null) PlayerPrefs.LoadFrom(Path.Combine(dataFolder, "playerprefs.json"));
         StandInStore.Reset();
         UnityEngine.Advertisements.Advertisements.Reset();
         ProGifManager.Reset();
@@ -40,10 +42,12 @@ public static class GameHost
         Frames(1);
     }
 
-    /// <summary>Saves the servers' state to the data folder, as the real servers keep it between sessions.</summary>
+    /// <summary>Saves the servers' state and the device's PlayerPrefs to the data folder, as both are kept between sessions.</summary>
     public static void Quit()
     {
-        if (dataFolder != null) Backend.Save(dataFolder);
+        if (dataFolder == null) return;
+        Backend.Save(dataFolder);
+        PlayerPrefs.SaveTo(Path.Combine(dataFolder, "playerprefs.json"));
     }
 
     public static void Frames(int count)

@@ -98,7 +98,7 @@ public static partial class SceneTable
         editor.ButtonCustomize = Add<Button>(bottom, "ButtonCustomize", "CUSTOMIZE");
         editor.ButtonRandPet = Add<Button>(bottom, "ButtonRandPet", "RANDOM PET");
         editor.ButtonResetPet = Add<Button>(bottom, "ButtonResetPet", "RESET PET");
-        editor.ButtonNext = Add<Button>(bottom, "ButtonNext", "NEXT");
+        editor.ButtonNext = Add<Button>(main, "ButtonNext", "NEXT");
         editor.IdleButton = Add<Button>(bottom, "IdleButton", "IDLE");
         editor.SitButton = Add<Button>(bottom, "SitButton", "SIT");
         editor.DownButton = Add<Button>(bottom, "DownButton", "WALK");
@@ -114,7 +114,7 @@ public static partial class SceneTable
         editor.ButtonGenderToggle = Add<Button>(naming, "ButtonGenderToggle", "GENDER");
         editor.icoFemale = Add<Image>(editor.ButtonGenderToggle.gameObject, "icoFemale").gameObject;
         editor.icoMale = Add<Image>(editor.ButtonGenderToggle.gameObject, "icoMale").gameObject;
-        editor.ButtonBack = Add<Button>(main, "ButtonBack", "BACK");
+        editor.ButtonBack = Add<Button>(root, "ButtonBack", "BACK");
 
         // The pet, its sheet and the editing tools.
         var area = Child(root, "PetzArea");
@@ -193,15 +193,16 @@ public static partial class SceneTable
             On(swatch.gameObject, EventTriggerType.PointerUp, color, "closeColorMenu");
         }
         color.allFillButtons = new List<GameObject>();
-        foreach (var fill in new[] { Color.white, (Color)new Color32(244, 164, 96, 255), (Color)new Color32(90, 90, 90, 255) })
+        var fills = new[] { Color.white, (Color)new Color32(244, 164, 96, 255), (Color)new Color32(90, 90, 90, 255) };
+        for (int i = 0; i < fills.Length; i++)
         {
-            var fillButton = Add<Button>(color.SelectFillLayer, "Fill", "FILL");
-            fillButton.GetComponent<Image>().color = fill;
+            var fillButton = Add<Button>(Child(color.SelectFillLayer, "Fill" + i), "Fill", "FILL");
+            fillButton.GetComponent<Image>().color = fills[i];
             color.allFillButtons.Add(fillButton.gameObject);
         }
         foreach (var pattern in new[] { "pattern_dots", "pattern_stripes" })
         {
-            var patternButton = Add<Button>(color.SelectFillLayer, "Pattern", "PATTERN");
+            var patternButton = Add<Button>(Child(color.SelectFillLayer, pattern), "Pattern", "PATTERN");
             Add<Image>(patternButton.gameObject, "PatternImage").sprite = Resources.Load<Sprite>("Sprites/patterns/" + pattern);
             color.allFillButtons.Add(patternButton.gameObject);
         }

@@ -1,8 +1,10 @@
 // Scene table: the home (1MyHomeScene3D): the 3D room with its camera, floor, bowls and toys, the pet and coin
-// prefabs, and the UI over it (top menu, wallet, toy closet, GIF shot, storage, developer keys and readouts).
+// prefabs, and the UI over it (top menu, wallet, the way to the egg screen, toy closet, GIF shot, storage, developer
+// keys and readouts).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
@@ -57,6 +59,7 @@ public static partial class SceneTable
         ui.AddComponent<Canvas>();
         home.UserCoins = Add<Text>(ui, "UserCoins", "0");
         Add<Image>(ui, "Banner").gameObject.AddComponent<WWWDl>();
+        Add<Button>(ui, "NewPetButton", "NEW PET").onClick.AddListener(() => SceneManager.LoadScene("PurchasePetz"));
 
         // The room, seen by the main camera, which also takes the pointer and pans.
         var room = new GameObject("Room");

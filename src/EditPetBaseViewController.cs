@@ -619,6 +619,7 @@ public class EditPetBaseViewController : MonoBehaviour
         ArmRHolder.localScale = swapScale;
         ArmLHolder.localScale = swapScale;
         TailHolder.localScale = swapScale;
+        tailSize = SizeSlider.value;
         EyeballLHolder.localScale = swapScale;
         EyeballRHolder.localScale = swapScale;
         MouthHolder.localScale = swapScale;
@@ -1166,6 +1167,7 @@ public class EditPetBaseViewController : MonoBehaviour
         buyNum=1;
         setBuyButtonUI();
         WalletHolder.SetActive(true);
+        refreshWallet();
     }
     void deactivateBuyButton()
     {

@@ -258,6 +258,7 @@ public class PencilTool : MonoBehaviour {
 		}
 
 		toolHelper.stopRecord();
+		masterToolHelper.updateUndo();
 
 		if (AudioManager.Instance.GetComponent<AudioSource> () != null)
 			AudioManager.Instance.GetComponent<AudioSource> ().PlayOneShot (masterToolHelper.sfxBucket, 1f);

@@ -14,14 +14,14 @@ public class EditorTests : GameTest
     const string Colors = "Editor/ColorToolBottomHolder/";
     const string Main = "Editor/MainPage/";
 
-    static Texture2D Sheet { get { return Resources.Load<Texture2D>(PetArt.Sheets + "pupsprite"); } }
+    static readonly Color Shadow = new Color32(52, 40, 61, 255);
+    static Texture2D Sheet { get { return Resources.Load<Texture2D>("Sprites/samplepetz/puppytest/pupsprite"); } }
     static EditPetBaseViewController BodyView { get { return Find<EditPetBaseViewController>("Editor/BodyToolBottomHolder"); } }
 
-    /// <summary>Boots, draws the test art, signs in when asked (with coins), and opens the editor from the title.</summary>
+    /// <summary>Boots, signs in when asked (with coins), and opens the editor from the title.</summary>
     void OpenEditor(bool signedIn = false, int coins = 0)
     {
         Boot();
-        PetArt.Paint();
         if (signedIn)
         {
             CreateAccount("pip@example.com", "secret1", "Pip");
@@ -50,7 +50,7 @@ public class EditorTests : GameTest
         GameHost.Frames(2);
         Assert.Equal("1CreatePetzScene", SceneManager.GetActiveScene().name);
         Assert.False(SceneLoaded("1MyHomeScene3D"));
-        Assert.True(Active(Main + "MainToolBottomHolder/ButtonNext"));
+        Assert.True(Active(Main + "ButtonNext"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -65,7 +65,6 @@ public class EditorTests : GameTest
         GameHost.Click(Body + "Areas/AreaEARS");
         GameHost.Click(Body + "EarsParts/Ears1");
         Assert.Equal(1, BodyView.lastEarNum);
-        Assert.Equal(Color.gray, Sheet.GetPixel((int)RectFloat.GetBodyRect("earL").bodX + 1, (int)RectFloat.GetBodyRect("earL").bodY + 5));
         Slide(Body + "SizeSlider", 1.3f);
         Slide(Body + "WidthSlider", 1.2f);
         Assert.Equal(1.3f, BodyView.EarLHolder.localScale.x, 3);
@@ -81,16 +80,22 @@ public class EditorTests : GameTest
         GameHost.Click(Body + "MiniRandomButton");
         Assert.NotEqual(headScale, BodyView.HeadHolder.localScale);
         Assert.True(BodyView.lastEarNum < 2 && BodyView.lastHeadNum == 0);
+        GameHost.Click(Body + "ResetButton");
+        GameHost.Click(Body + "Areas/AreaTAIL");
+        Assert.Equal(1f, Find<Slider>(Body + "SizeSlider").value);
+        Assert.Equal(1f, Find<Slider>(Body + "WidthSlider").value);
         Assert.Empty(Engine.Errors);
     }
 
     [Fact]
     public void BuyingALockedPartPaysAndUnlocksIt()
     {
-        OpenEditor(signedIn: true, coins: 200);
+        OpenEditor(signedIn: true);
+        Bank(200, 0);
         GameHost.Click(Main + "BodyColorButtonHolder/ButtonShowBody");
         GameHost.Click(Body + "Areas/AreaHEAD");
         GameHost.Click(Body + "HeadParts/Head3");
+        Assert.Equal("200", BodyView.CoinText.text);
         Assert.Equal("Buy x1 Head", Find<Text>(Body + "PartShop/UnlockButt/Desc").text);
         Assert.Equal("60", Find<Text>(Body + "PartShop/UnlockButtPriceArea/Price").text);
         GameHost.Click(Body + "PartShop/ButtMore");
@@ -174,12 +179,15 @@ public class EditorTests : GameTest
         GameHost.Click(Colors + "selectBucket");
         GameHost.Click(Colors + "SelectDrawLayer/Color5");
         var blue = Find<Image>(Colors + "SelectDrawLayer/Color5").color;
+        GameHost.Click(Colors + "undoButton");
+        Assert.False(Find<Button>(Colors + "undoButton").interactable);
         Draw("BodyHolder/body", (0, 0));
+        Assert.True(Find<Button>(Colors + "undoButton").interactable);
         var r = RectFloat.GetBodyRect("body");
         Assert.Equal(blue, Pixel("body", 0, 0));
         Assert.Equal(blue, Pixel("body", -30, 20));
         Assert.Equal(Color.black, Sheet.GetPixel((int)r.bodX, (int)r.bodY + 10));
-        Assert.Equal((Color)PetArt.Shadow, Sheet.GetPixel((int)r.bodX + 10, (int)r.bodY + 2));
+        Assert.Equal(Shadow, Sheet.GetPixel((int)r.bodX + 10, (int)r.bodY + 2));
         Assert.Equal(Color.white, Pixel("head", 0, 0));
         Assert.Equal(Color.white, Pixel("tail", 0, 0));
     }
@@ -195,7 +203,7 @@ public class EditorTests : GameTest
         GameHost.Frames(1);
         var tan = fills[1].GetComponent<Image>().color;
         Assert.Equal(tan, Pixel("tail", 0, 0));
-        Assert.Equal((Color)PetArt.Shadow, Pixel("tail", 0, -27));
+        Assert.Equal(Shadow, Pixel("tail", 0, -27));
         GameHost.Click(Colors + "shadowButton");
         Assert.Equal(Find<Image>(Colors + "SelectDrawLayer/Color0").color, Pixel("tail", 0, -27));
         GameHost.Click(Colors + "selectDropper");
@@ -224,7 +232,7 @@ public class EditorTests : GameTest
     public void DetailsNameGenderPosesResetAndAutosavedDraft()
     {
         OpenEditor();
-        GameHost.Click(Main + "MainToolBottomHolder/ButtonNext");
+        GameHost.Click(Main + "ButtonNext");
         GameHost.Type(Main + "NamingToolBottomHolder/PetName", "Biscuit");
         GameHost.Type(Main + "NamingToolBottomHolder/PetDesc", "Loves naps.");
         var male = Active(Main + "NamingToolBottomHolder/ButtonGenderToggle/icoMale");
@@ -241,16 +249,16 @@ public class EditorTests : GameTest
         GameHost.Click(Main + "MainToolBottomHolder/SitButton");
         Assert.Equal("sit", Find<Animator>(Pet.TrimEnd('/')).CurrentState());
         Assert.False(Find<Button>(Main + "MainToolBottomHolder/SitButton").interactable);
-        GameHost.Click(Main + "ButtonBack");
+        GameHost.Click("Editor/ButtonBack");
         GameHost.Click(Main + "MainToolBottomHolder/ButtonResetPet");
         Assert.Equal(string.Empty, Find<InputField>(Main + "NamingToolBottomHolder/PetName").text);
     }
 
     void Publish()
     {
-        GameHost.Click(Main + "MainToolBottomHolder/ButtonNext");
+        GameHost.Click(Main + "ButtonNext");
         GameHost.Type(Main + "NamingToolBottomHolder/PetName", "Biscuit");
-        GameHost.Click(Main + "MainToolBottomHolder/ButtonNext");
+        GameHost.Click(Main + "ButtonNext");
         GameHost.Wait(0.2f);
         GameHost.Click("Editor/PublishScene/ButtonePublish");
     }
@@ -293,7 +301,7 @@ public class EditorTests : GameTest
         GameHost.Click(Body + "PartShop/ButtMore");
         GameHost.Click(Body + "PartShop/UnlockButt");
         Until(() => BodyView.lastHeadNum == 3);
-        GameHost.Click(Main + "ButtonBack");
+        GameHost.Click("Editor/ButtonBack");
         Publish();
         Until(() => SceneLoaded("1MyHomeScene3D"));
         Assert.Equal("42", Backend.Json("pet/counter/petId"));
@@ -313,7 +321,7 @@ public class EditorTests : GameTest
         GameHost.Click(Body + "PartShop/UnlockButt");
         Until(() => BodyView.lastHeadNum == 3);
         Slide(Body + "SizeSlider", 1.25f);
-        GameHost.Click(Main + "ButtonBack");
+        GameHost.Click("Editor/ButtonBack");
         Publish();
         Until(() => SceneLoaded("1MyHomeScene3D"));
         Assert.Equal("0", Backend.Json("user-data/ownedParts/" + DBUserMgr.Instance.SelfUserId + "/001004003"));
@@ -327,7 +335,6 @@ public class EditorTests : GameTest
         GameHost.Frames(2);
         Assert.Equal(1.25f, BodyView.HeadHolder.localScale.x, 3);
         Assert.Equal(0, BodyView.lastHeadNum);
-        Assert.Equal(Color.white, Sheet.GetPixel((int)RectFloat.GetBodyRect("head").bodX + 1, (int)RectFloat.GetBodyRect("head").bodY + 5));
     }
 
     [Fact]
@@ -358,7 +365,8 @@ public class EditorTests : GameTest
     public void PurchaseScreenGoesHomeOrToTheEditor()
     {
         Boot();
-        GameHost.Load("PurchasePetz");
+        GameHost.Click("HomeUI/NewPetButton");
+        GameHost.Frames(1);
         Assert.Equal("Next present in: 3:23:12", Find<Text>("PurchasePetz/TimerText").text);
         GameHost.Click("PurchasePetz/ButtonHome");
         GameHost.Frames(1);

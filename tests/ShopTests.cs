@@ -16,6 +16,11 @@ public class ShopTests : GameTest
         Boot();
         CreateAccount("pip@example.com", "secret1", "Pip");
         Bank(coins, gems);
+        ShowShop();
+    }
+
+    void ShowShop()
+    {
         Engine.Run(() => SceneManager.LoadScene("1CreatePetzScene"));
         Until(() => Active("Editor/MainPage/MainToolTopHolder/ButtonCoin"));
         GameHost.Frames(1);
@@ -23,7 +28,6 @@ public class ShopTests : GameTest
         Until(() => Active("Shop/CoinText"));
         GameHost.Frames(2);
     }
-
 
     [Fact]
     public void ShopShowsTheWalletAndClosingCallsBackSoTheEditorRefreshes()
@@ -59,8 +63,10 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void RewardedAdGivesThirtyCoinsAndSwitchesTheTvOffForThreeMinutes()
+    public void RewardedAdGivesThirtyCoinsAndSwitchesTheTvOffForThreeMinutesAlsoAfterARestart()
     {
+        var data = System.IO.Directory.CreateTempSubdirectory().FullName;
+        GameHost.Start(data, false);
         OpenShop(0, 0);
         Assert.True(Find<Button>("Shop/WatchAd").interactable);
         GameHost.Click("Shop/WatchAd");
@@ -72,6 +78,13 @@ public class ShopTests : GameTest
         Assert.Equal("Nothing to watch. Come back later!", Text("Shop/AdDesc"));
         var secondsNow = DateTime.Now.Subtract(new DateTime(2010, 1, 1)).TotalSeconds;
         Assert.InRange(PlayerPrefs.GetInt("NextAdTime") - secondsNow, 178, 181);
+        GameHost.Quit();
+        GameHost.Start(data, false);
+        Boot();
+        Assert.True(Answer(done => DBUserMgr.Authentication.Login("pip@example.com", "secret1", done)).Item1);
+        ShowShop();
+        Assert.False(Find<Button>("Shop/WatchAd").interactable);
+        System.IO.Directory.Delete(data, true);
     }
 
     [Fact]

@@ -115,6 +115,16 @@ namespace UnityEngine
         public static void DeleteKey(string key) { values.Remove(key); }
         public static void DeleteAll() { values.Clear(); }
         public static void Save() { }
+
+        /// <summary>The device's prefs kept in a JSON file between runs: read (when the file is there) and written back.</summary>
+        public static void LoadFrom(string file)
+        {
+            if (!File.Exists(file)) return;
+            foreach (var property in Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)).Properties())
+                values[property.Name] = property.Value.Type == Newtonsoft.Json.Linq.JTokenType.Integer ? (object)(int)property.Value
+                    : property.Value.Type == Newtonsoft.Json.Linq.JTokenType.Float ? (float)property.Value : (string)property.Value;
+        }
+        public static void SaveTo(string file) { File.WriteAllText(file, Newtonsoft.Json.JsonConvert.SerializeObject(values)); }
     }
 
     public static class Screen
