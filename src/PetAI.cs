@@ -576,15 +576,15 @@ public class PetAI : MonoBehaviour
                 {
                     pickToy = nonViewToys[Random.Range(0, nonViewToys.Count)];
                 }
-                else
+                else if (allToys.Length > 0)
                 {
                     pickToy = allToys[Random.Range(0, allToys.Length)];
                 }
             }
         }
 
-        // A target that another pet is already eating from or drinking from is ignored, and no
-        // destination is set.
+        // A target that another pet is already eating from or drinking from is let go, and the
+        // action ends.
         if (pickToy != null && pickToy.tag != "Using")
         {
             petDest = pickToy.transform.position;
@@ -653,6 +653,11 @@ public class PetAI : MonoBehaviour
                 moveSpeed = 5f;
             }
             haveDestination = true;
+        }
+        else
+        {
+            pickToy = null;
+            StartCoroutine(doneAction(0.5f));
         }
     }
 

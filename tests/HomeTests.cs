@@ -135,29 +135,42 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void AFightOverAToyEndsWithOnePetHoldingIt()
+    public void PetsPettedForCoinsKeepActingAndFightOverAToy()
     {
-        HomeWithPets("Biscuit", "Mochi");
-        var holder = Ai("Biscuit");
-        var challenger = Ai("Mochi");
-        var ball = Find<ToyClosetSpawner>("Room/ToyCloset").allToy2Spawn[0];
-        GameObject toy = null;
-        Engine.Run(() => toy = Object.Instantiate(ball, holder.transform.position, Quaternion.identity, holder.transform.parent));
-        toy.name = "Ball";
-        holder.GetType().GetField("pickToy", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(holder, toy);
-        Engine.Run(() => holder.StartCoroutine((System.Collections.IEnumerator)typeof(PetAI).GetMethod("pickupItem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(holder, new object[] { 0f, "pickupitem" })));
-        GameHost.Frames(2);
-        Assert.True(Field<bool>(holder, "haveToy"));
-        challenger.GetType().GetField("pickToy", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(challenger, toy);
-        challenger.isFighting = true;
-        Engine.Run(() => challenger.StartCoroutine((System.Collections.IEnumerator)typeof(PetAI).GetMethod("initiateFight", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(challenger, new object[] { 0f })));
-        GameHost.Frames(2);
-        Assert.True(holder.isFighting && challenger.isFighting);
-        Until(() => !holder.isFighting && !challenger.isFighting, 10f);
+        var pets = new[] { "Biscuit", "Mochi" };
+        HomeWithPets(pets);
+        for (int i = 0; i < 40; i++)
+            foreach (var pet in pets)
+            {
+                GameHost.Down("Room/" + pet);
+                GameHost.Wait(0.3f);
+                GameHost.Up();
+                if (Active("Room/Coin")) GameHost.Tap("Room/Coin");
+            }
+        var food = GameHost.Find("Room/FoodCube");
+        Until(() => food.tag == "Using", 120f);
+        foreach (var pet in pets)
+        {
+            GameHost.Down("Room/" + pet);
+            GameHost.Wait(0.3f);
+            GameHost.Up();
+        }
+        for (int minute = 0; minute < 4; minute++)
+        {
+            var before = pets.Select(p => (Ai(p).transform.position, Find<Animator>("Room/" + p + "/Sprite").Played.Count)).ToArray();
+            GameHost.Wait(60f);
+            var after = pets.Select(p => (Ai(p).transform.position, Find<Animator>("Room/" + p + "/Sprite").Played.Count)).ToArray();
+            for (int p = 0; p < pets.Length; p++) Assert.NotEqual(before[p], after[p]);
+        }
+        GameHost.Down("HomeUI/ToyButtons/Ball");
+        GameHost.Drag("Room/Floor", "500 700");
+        GameHost.Up("Room/Floor", "500 700");
+        GameHost.Touch("Room/Ball", "Room/Floor");
+        Until(() => pets.Any(p => Ai(p).isFighting), 600f);
+        Until(() => pets.All(p => !Ai(p).isFighting), 20f);
         GameHost.Wait(1f);
-        var holders = new[] { holder, challenger }.Where(p => Field<bool>(p, "haveToy")).ToList();
-        Assert.Single(holders);
-        Assert.Equal(holders[0].transform, toy.transform.parent);
+        Assert.Single(pets, p => Active("Room/" + p + "/Ball"));
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -185,7 +198,7 @@ public class HomeTests : GameTest
         Assert.Equal(Color.red, Find<Text>("HomeUI/Storage/AbandonDetectArea/Label").color);
         GameHost.Up("HomeUI/Storage/AbandonDetectArea");
         GameHost.Frames(1);
-        Assert.Equal("Close Abandon Popup Message", Find<Text>("HomeUI/Storage/AbandonPopup/AbandonText").text);
+        Assert.Equal("Release Pup? You will never see her again.", Find<Text>("HomeUI/Storage/AbandonPopup/AbandonText").text);
         Assert.True(Active("HomeUI/Storage/AbandonPopup"));
         GameHost.Click("HomeUI/Storage/AbandonPopup/CloseAbandonPopup");
         Assert.False(Active("HomeUI/Storage/AbandonPopup"));

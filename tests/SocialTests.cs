@@ -23,6 +23,7 @@ public class SocialTests : GameTest
         Assert.Equal("Kit", cards[0].transform.Find("OwnerText").GetComponent<Text>().text);
         Assert.Equal("Petz ID#1003", cards[0].transform.Find("PetID").GetComponent<Text>().text);
         Assert.Equal("0", cards[0].transform.Find("LikeCount").GetComponent<Text>().text);
+        Assert.Matches(@"^Pixed \d+[smhd] ago$", cards[0].transform.Find("PixedOn").GetComponent<Text>().text);
         Engine.Run(cards[0].transform.Find("OwnerText").GetComponent<Button>().Press);
         Until(() => SceneLoaded("UserProfile"));
         GameHost.Frames(3);

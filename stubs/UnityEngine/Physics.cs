@@ -1,5 +1,6 @@
-// Stand-in for the engine's physics: bodies and joints record what they are told (no simulation); a raycast
-// answers with the object the host's pointer is over, when its layer is in the mask.
+// Stand-in for the engine's physics: bodies and joints record what they are told (no simulation), and a body's
+// MovePosition lands at the physics step after FixedUpdate; a raycast answers with the object the host's pointer is
+// over, when its layer is in the mask.
 using System.Collections.Generic;
 using UnityEngine.StandIn;
 
@@ -17,7 +18,14 @@ namespace UnityEngine
         public Vector3 angularVelocity { get; set; }
         public readonly List<Vector3> Forces = new List<Vector3>();
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public void MovePosition(Vector3 target) { transform.position = target; }
+        /// <summary>Moves the body at the next physics step, after every FixedUpdate of the frame has run.</summary>
+        public void MovePosition(Vector3 target) { Moves.Add((this, target)); }
+        internal static readonly List<(Rigidbody body, Vector3 target)> Moves = new List<(Rigidbody, Vector3)>();
+        internal static void Step()
+        {
+            foreach (var move in Moves) if (!IsNull(move.body)) move.body.transform.position = move.target;
+            Moves.Clear();
+        }
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { Forces.Add(force); }
     }
 
