@@ -36,7 +36,7 @@ public class MyHomeViewController : ViewController
 
     public void LoginSuccess()
     {
-        Debug.Log("Welcome home, " + DBUserMgr.Instance.SelfUserProfile.Username + "!");
+        FindObjectOfType<TopMenuControl>().welcomeUser.text = "Welcome home, " + DBUserMgr.Instance.SelfUserProfile.Username + "!";
         UserCoins.text = DBUserMgr.Instance.Coins.ToString();
         DBPetMgr.Instance.GetOwnedPet(DBUserMgr.Instance.SelfUserId, petIds =>
         {

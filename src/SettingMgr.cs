@@ -24,6 +24,9 @@ public class SettingMgr : MonoBehaviour
 
     public static SettingMgr Instance { get; private set; }
 
+    /// <summary>The server status last heard from the watch; null until it is heard.</summary>
+    public ServerStatus LastServerStatus;
+
     /// <summary>Price of each part id; over 1000000 means the rest in gems.</summary>
     public Dictionary<string, int> PartsPrices = new Dictionary<string, int>();
 
@@ -40,7 +43,8 @@ public class SettingMgr : MonoBehaviour
             {
                 return;
             }
-            onServerStatusChange(JsonConvert.DeserializeObject<ServerStatus>(args.Snapshot.GetRawJsonValue()));
+            LastServerStatus = JsonConvert.DeserializeObject<ServerStatus>(args.Snapshot.GetRawJsonValue());
+            onServerStatusChange(LastServerStatus);
         };
     }
 

@@ -4,7 +4,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The start of the game, on the splash scene: makes the managers that live across scenes, starts the server
-/// status watch, shows the loading screen while the game settings load, then opens the home.
+/// status watch, shows the loading screen while the game settings load (and while the server is in maintenance),
+/// then opens the home.
 /// </summary>
 public class SplashViewController : ViewController
 {
@@ -30,7 +31,8 @@ public class SplashViewController : ViewController
         loading.UpdateProgressBar(2, 3);
         bool settingsLoaded = false;
         SettingMgr.Instance.LoadGameSettings(() => settingsLoaded = true);
-        while (!settingsLoaded)
+        // During maintenance the boot holds here until the server is back online.
+        while (!settingsLoaded || (SettingMgr.Instance.LastServerStatus != null && SettingMgr.Instance.LastServerStatus.ServerOnlineStatus == ServerStatusType.Maintanence))
         {
             yield return null;
         }
@@ -38,7 +40,6 @@ public class SplashViewController : ViewController
 
         loading.UpdateProgressBar(3, 3);
         yield return new WaitForSeconds(0.5f);
-        loading.UpdateProgressBar(1f);
         yield return null;
         SceneManager.LoadScene("1MyHomeScene3D", LoadSceneMode.Single);
     }

@@ -151,7 +151,11 @@ public class StartGameViewController : ViewController
         // Realtime wait so the one-second close still happens when Time.timeScale is zero.
         yield return new WaitForSecondsRealtime(1);
         SuccessText.text = String.Empty;
-        SwitchPanel(PanelType.ForgetPW);
+        // Only while the answer still shows: Escape may have gone back to Start meanwhile.
+        if (currentPanelType == PanelType.Response)
+        {
+            SwitchPanel(PanelType.ForgetPW);
+        }
     }
 
     /// <summary>
@@ -166,6 +170,7 @@ public class StartGameViewController : ViewController
                 StartOrLoginPanel.SetActive(true);
                 LoginPanel.SetActive(false);
                 RulesPanel.SetActive(false);
+                SuccessPanel.SetActive(false);
                 break;
             case PanelType.Rules:
                 RulesPanel.SetActive(true);
@@ -203,7 +208,7 @@ public class StartGameViewController : ViewController
                 LoginButton.onClick.RemoveAllListeners();
                 LoginButton.onClick.AddListener(OnClickResetPassword);
                 break;
-            // SuccessPanel is only ever turned on here; no case turns it off.
+            // SuccessPanel is turned on here; only Start turns it off.
             case PanelType.Response:
                 StartOrLoginPanel.SetActive(false);
                 LoginPanel.SetActive(false);

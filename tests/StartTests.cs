@@ -74,7 +74,7 @@ public class StartTests : GameTest
         LogIn(user, "secret1");
         Until(() => !SceneLoaded("StartGame"));
         Assert.Equal("pip@example.com", DBUserMgr.Instance.SelfUserProfile.UserEmailAddress);
-        Assert.Contains("Welcome home, Pip!", Engine.Log);
+        Assert.Equal("Welcome home, Pip!", Text("TopMenu/welcomeUser"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -118,6 +118,13 @@ public class StartTests : GameTest
         GameHost.Wait(0.2f);
         Assert.True(Active(Login + "Input1"));
         Assert.Equal("Reset Password", Find<Text>(Login + "LoginButton/Text").text);
+        GameHost.Type(Login + "Input1", "pip@example.com");
+        GameHost.Click(Login + "LoginButton");
+        Until(() => Active("StartGame/SuccessPanel/SuccessText"));
+        GameHost.Key("Escape");
+        GameHost.Wait(1.2f);
+        Assert.True(Active("StartGame/StartOrLoginPanel/StartButton"));
+        Assert.False(Active("StartGame/SuccessPanel") || Active(Login + "Input1"));
     }
 
     [Fact]
@@ -127,6 +134,11 @@ public class StartTests : GameTest
         Engine.Run(() => FirebaseDatabase.DefaultInstance.GetReference("game-setting/serverStatus/onlineStatus").SetValueAsync("Maintanence"));
         GameHost.Frames(2);
         Assert.Equal("0SplashScene", SceneManager.GetActiveScene().name);
-        Assert.False(SceneLoaded("1MyHomeScene3D"));
+        GameHost.Wait(10f);
+        Assert.Equal("0SplashScene", SceneManager.GetActiveScene().name);
+        Assert.False(SceneLoaded("1MyHomeScene3D") || SceneLoaded("StartGame"));
+        Engine.Run(() => FirebaseDatabase.DefaultInstance.GetReference("game-setting/serverStatus/onlineStatus").SetValueAsync("Online"));
+        Boot();
+        Assert.Empty(Engine.Errors);
     }
 }
