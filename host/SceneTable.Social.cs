@@ -82,7 +82,7 @@ public static partial class SceneTable
         var cell = Cell<CommentMessageCellView>(name, 150f);
         cell.gameObject.AddComponent<LayoutElement>().preferredHeight = 150f;
         cell.UserIcon = Add<Button>(cell.gameObject, "UserIcon");
-        cell.UserAvatar = Avatar(cell.gameObject, "UserAvatar", cell.UserIcon);
+        cell.UserAvatar = Avatar(cell.gameObject, "UserAvatar", Add<Button>(cell.gameObject, "AvatarButton"));
         cell.FlashAnimator = Child(cell.gameObject, "Flash").AddComponent<Animator>();
         if (!topComment) Engine.LeaveEmpty(cell, "ViewReplies", "RepliesCount");
         return cell;

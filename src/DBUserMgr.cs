@@ -204,7 +204,7 @@ public class DBUserMgr : MonoBehaviour
         UserProfile cached;
         if (!forceRefresh && profileCache.TryGetValue(userId, out cached))
         {
-            onGetProfile(cached);
+            onGetProfile(WithAvatarImage(cached));
             return;
         }
         DBRef.UserProfileReference.Child(userId).GetValueAsync().ContinueWith(task =>
@@ -215,12 +215,20 @@ public class DBUserMgr : MonoBehaviour
         });
     }
 
-    /// <summary>A profile as stored, its avatar image the icon its avatar string ("RRGGBB;icon") names.</summary>
+    /// <summary>A profile as stored, with its avatar image.</summary>
     static UserProfile ReadProfile(DataSnapshot snapshot, string userId)
     {
-        UserProfile profile = snapshot == null || !snapshot.Exists
+        return WithAvatarImage(snapshot == null || !snapshot.Exists
             ? new UserProfile { UserId = userId }
-            : JsonConvert.DeserializeObject<UserProfile>(snapshot.GetRawJsonValue());
+            : JsonConvert.DeserializeObject<UserProfile>(snapshot.GetRawJsonValue()));
+    }
+
+    /// <summary>
+    /// Sets the avatar image to the icon the avatar string ("RRGGBB;icon") names; a cached profile gets it again
+    /// when it is handed out, as the avatar string may have been set since (the create-account popup sets it).
+    /// </summary>
+    static UserProfile WithAvatarImage(UserProfile profile)
+    {
         if (!string.IsNullOrEmpty(profile.UserAvatar) && profile.UserAvatar.Contains(";"))
         {
             profile.AvatarImage = Resources.Load<Sprite>("Sprites/usericons/" + profile.UserAvatar.Split(';')[1]);

@@ -6,7 +6,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The user's notifications (user-data/notification), or their trades (user-data/tradeNotification): what arrived
-/// since the last look shows as new, and is seen from then on. A notification opens its pet or its trade.
+/// since the last look shows as new, and is seen from then on. A notification opens its pet or its trade, and Back
+/// from there returns here with the same list.
 /// </summary>
 public class NotificationViewController : ViewController
 {
@@ -17,6 +18,7 @@ public class NotificationViewController : ViewController
     {
         BackButton.onClick.AddListener(Back);
         TradeToggle.onValueChanged.AddListener(Show);
+        SceneRecord = new NotificationScene();
         Show(TradeToggle.isOn);
     }
 
@@ -30,6 +32,7 @@ public class NotificationViewController : ViewController
 
     void Show(bool isTrade)
     {
+        ((NotificationScene)SceneRecord).IsTradeNotification = isTrade;
         DatabaseReference list = DBRef.UserDataReference.Child((isTrade ? "tradeNotification/" : "notification/") + DBUserMgr.Instance.SelfUserId);
         list.GetValueAsync().ContinueWith(task =>
         {

@@ -58,6 +58,7 @@ public class PetBrowserViewController : ViewController, IClickPetInfo, IClickUse
 
     public void OnClickUser(string userId)
     {
+        ((PetBrowserScene)SceneRecord).LastScrollPosition = table.view.ScrollPosition;
         LoadScene(eScene.UserProfile, new UserProfileScene(userId));
     }
 }

@@ -50,6 +50,10 @@ public class AccountTests : GameTest
         Assert.Equal("\"pip@example.com\"", Profile("email"));
         Assert.Equal("\"FFB3BA;usericon_1b\"", Profile("avatar"));
         Assert.Equal("{\"coins\":0,\"gems\":0}", Backend.Json("user-data/bank/" + DBUserMgr.Instance.SelfUserId));
+        GameHost.Click("HomePage/UserProfileButton");
+        Until(() => Active("UserProfile/Scroller/Content/UserInfo(Clone)/IconButton/UserIcon"));
+        GameHost.Frames(2);
+        Assert.Equal("usericon_1b", Find<Image>("UserProfile/Scroller/Content/UserInfo(Clone)/IconButton/UserIcon").sprite.name);
         Assert.Empty(Engine.Errors);
     }
 

@@ -80,6 +80,12 @@ public class SocialTests : GameTest
         Assert.Equal("Pip", Text("PetInfo3D/Scroller/Content/Comment(Clone)/MessageSender"));
         Assert.Matches("^[0-9]+s$", Text("PetInfo3D/Scroller/Content/Comment(Clone)/PassedSendTime"));
         Assert.Contains("\"type\":\"NewComment\"", Backend.Json("user-data/notification/" + kit));
+        GameHost.Click("PetInfo3D/Scroller/Content/Comment(Clone)/AvatarButton");
+        Until(() => SceneLoaded("UserProfile"));
+        GameHost.Frames(3);
+        Assert.Equal("Pip", Text("UserProfile/UserName"));
+        GameHost.Click("UserProfile/BackButton");
+        Until(() => Active("PetInfo3D/Scroller/Content/Comment(Clone)/LikeButton"));
 
         GameHost.Click("PetInfo3D/Scroller/Content/Comment(Clone)/LikeButton");
         Until(() => Text("PetInfo3D/Scroller/Content/Comment(Clone)/LikeCount") == "1 Like");
@@ -98,10 +104,10 @@ public class SocialTests : GameTest
     }
 
     [Fact]
-    public void ANotificationAboutACommentOpensThePetPageAtItAndFlashesIt()
+    public void ANotificationAboutACommentOpensThePetPageAtItAndFlashesItAndBackReturnsToTheList()
     {
-        var (pip, kit) = TwoPlayers();
-        Open(eScene.PetInfo3D, new PetInfoScene(PublishedPet(1001)));
+        TwoPlayers();
+        Open(eScene.PetInfo3D, new PetInfoScene(PublishedPet(1003)));
         for (int i = 0; i < 3; i++)
         {
             GameHost.Type("PetInfo3D/CommentInput", "note " + i);
@@ -109,15 +115,21 @@ public class SocialTests : GameTest
             GameHost.Wait(1.1f);
         }
         SignInAgain("kit@example.com");
-        var comment = Firebase.Database.FirebaseDatabase.DefaultInstance;
-        string firstId = null;
-        Engine.Run(() => DBRef.CommentReference.Child("1001").GetValueAsync().ContinueWith(t => firstId = t.Result.Children.First().Key));
-        Until(() => firstId != null);
-        Open(eScene.PetInfo3D, new PetInfoScene(PublishedPet(1001)).SetLoadMessageMeta(new UserNotification.CommentMeta { PetId = 1001, CommentId = firstId }));
+        GameHost.Click("HomePage/NotificationButton");
+        Until(() => Cells("Notification/Scroller/Content").Length == 4);
+        GameHost.Frames(2);
+        var oldest = Cells("Notification/Scroller/Content").Last();
+        Assert.Equal("Pip commented on Pickle: note 0", oldest.transform.Find("MessageText").GetComponent<Text>().text);
+        Engine.Run(oldest.transform.Find("ItemButton").GetComponent<Button>().Press);
+        Until(() => SceneLoaded("PetInfo3D"));
         GameHost.Wait(1f);
-        var flashed = Engine.AllObjects().Select(g => g.GetComponent<CommentMessageCellView>()).First(c => c != null && c.gameObject.activeInHierarchy && c.CommentCache != null && c.CommentCache.CommentId == firstId);
-        Assert.Equal("note 0", flashed.Message.text);
-        Assert.Contains("IsSetAndPlay", flashed.FlashAnimator.Triggers);
+        var flashed = Engine.AllObjects().Select(g => g.GetComponent<CommentMessageCellView>()).Where(c => c != null && c.gameObject.activeInHierarchy && c.FlashAnimator.Triggers.Contains("IsSetAndPlay"));
+        Assert.Equal("note 0", Assert.Single(flashed).Message.text);
+        GameHost.Click("PetInfo3D/BackButton");
+        Until(() => SceneLoaded("Notification"));
+        GameHost.Frames(3);
+        Assert.False(Find<Toggle>("Notification/TradeToggle").isOn);
+        Assert.Equal(4, Cells("Notification/Scroller/Content").Length);
     }
 
     [Fact]
@@ -187,11 +199,7 @@ public class SocialTests : GameTest
     public void BannerDownloadsItsImageFromStorage()
     {
         Boot();
-        var tex = new Texture2D(8, 8);
-        Engine.Run(() => Firebase.Storage.FirebaseStorage.DefaultInstance.GetReference("images/-L-GNUA9TuWZCFGq0sZv.png").PutBytesAsync(tex.EncodeToPNG()));
-        Engine.Run(() => SceneManager.LoadScene("1MyHomeScene3D"));
-        Until(() => Find<Image>("HomeUI/Banner").sprite != null);
-        Assert.Equal(8, Find<Image>("HomeUI/Banner").sprite.texture.width);
+        Assert.Equal(64, Find<Image>("HomeUI/Banner").sprite.texture.width);
         Assert.Equal(new Vector2(64, 64), ((RectTransform)GameHost.Find("HomeUI/Banner").transform).sizeDelta);
         Backend.Files.Clear();
         Engine.Run(() => SceneManager.LoadScene("1MyHomeScene3D"));

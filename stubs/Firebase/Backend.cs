@@ -1,5 +1,6 @@
 // Replacement for the servers behind the Firebase clients: the database tree, the stored files and the accounts,
-// started from seed.json (or from a data folder the host names) and saved back to that folder on request.
+// started from seed.json and the files under seed-storage/ (or from a data folder the host names) and saved back to
+// that folder on request.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,13 +29,14 @@ namespace Firebase
 
         public static string SeedPath { get { return Path.Combine(AppContext.BaseDirectory, "Firebase", "seed.json"); } }
 
-        /// <summary>Starts every server afresh: the database from the seed (or the given JSON), no files, no accounts.</summary>
+        /// <summary>Starts every server afresh: the database from the seed (or the given JSON), the seed's files, no accounts.</summary>
         public static void Reset(string databaseJson = null)
         {
             var db = FirebaseDatabase.DefaultInstance;
             db.listening.Clear();
             db.root = (JObject)FirebaseDatabase.Normalize(JToken.Parse(databaseJson ?? File.ReadAllText(SeedPath))) ?? new JObject();
             Files.Clear();
+            LoadFiles(Path.Combine(AppContext.BaseDirectory, "Firebase", "seed-storage"));
             Accounts.Clear();
             SentResetMails.Clear();
             FirebaseAuth.DefaultInstance.Forget();
@@ -54,7 +56,11 @@ namespace Firebase
             Reset(File.Exists(dbFile) ? File.ReadAllText(dbFile) : null);
             var accountsFile = Path.Combine(folder, "accounts.json");
             if (File.Exists(accountsFile)) Accounts.AddRange(JsonConvert.DeserializeObject<List<Account>>(File.ReadAllText(accountsFile)));
-            var storage = Path.Combine(folder, "storage");
+            LoadFiles(Path.Combine(folder, "storage"));
+        }
+
+        static void LoadFiles(string storage)
+        {
             if (Directory.Exists(storage))
                 foreach (var file in Directory.GetFiles(storage, "*", SearchOption.AllDirectories))
                     Files[Path.GetRelativePath(storage, file).Replace('\\', '/')] = File.ReadAllBytes(file);
