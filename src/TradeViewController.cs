@@ -10,7 +10,8 @@ using UnityEngine.UI;
 /// The trade screen. A new trade (from a pet's page) asks for that pet; each side is filled from its owner's pets
 /// (six at most) and sent: the trade goes to trade/master/{id}, each step to trade/record/{id}, and both users'
 /// trade lists hear of it. A trade under review shows its last step: its receiver accepts it (the pets, coins and
-/// gems change hands, once), counters it with an edited copy, or either user cancels it.
+/// gems change hands, once, while each pet still belongs to the side that offered it), counters it with an edited
+/// copy, or either user cancels it.
 /// </summary>
 public class TradeViewController : ViewController, IClickTrade
 {
@@ -47,7 +48,14 @@ public class TradeViewController : ViewController, IClickTrade
 
     void Start()
     {
-        SendButton.onClick.AddListener(() => Confirm(eOptionButton.TradeSend, Send));
+        SendButton.onClick.AddListener(() =>
+        {
+            // A trade of no pets is not sent: its other side could not open it.
+            if (Mine.PetList.Count + Theirs.PetList.Count > 0)
+            {
+                Confirm(eOptionButton.TradeSend, Send);
+            }
+        });
         AcceptButton.onClick.AddListener(() => Confirm(eOptionButton.TradeAccept, Accept));
         CancelButton.onClick.AddListener(() => Confirm(eOptionButton.TradeCancel, Cancel));
         CounterButton.onClick.AddListener(Counter);
@@ -240,12 +248,22 @@ public class TradeViewController : ViewController, IClickTrade
         });
     }
 
+    /// <summary>Refused when a pet of the trade no longer belongs to the side that offered it (traded away meanwhile).</summary>
     void Accept()
     {
-        End("Accepted", TradeReplyStatus.Accepted, update =>
+        var sides = new[] { step.ContentSender, step.ContentReceiver };
+        DBRef.PetReference.Child("publishedPet").GetValueAsync().ContinueWith(task =>
         {
-            Give(step.ContentSender, step.ContentReceiver.UserId, update);
-            Give(step.ContentReceiver, step.ContentSender.UserId, update);
+            if (sides.Any(side => side.PetList.Any(pet => (task.Result.Child(pet.PetId + "/currentOwner").Value as string) != side.UserId)))
+            {
+                StateText.text = "A pet of this trade has another owner now.";
+                return;
+            }
+            End("Accepted", TradeReplyStatus.Accepted, update =>
+            {
+                Give(step.ContentSender, step.ContentReceiver.UserId, update);
+                Give(step.ContentReceiver, step.ContentSender.UserId, update);
+            });
         });
     }
 

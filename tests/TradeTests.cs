@@ -124,7 +124,7 @@ public class TradeTests : GameTest
     }
 
     [Fact]
-    public void MoreThanSixPetsAreRefused()
+    public void ATradeOfNoPetsIsNotSentAndMoreThanSixPetsAreRefused()
     {
         Boot();
         CreateAccount("kit@example.com", "secret1", "Kit");
@@ -136,6 +136,11 @@ public class TradeTests : GameTest
         var names = Enumerable.Range(1, 7).Select(i => "Pet" + i).ToArray();
         foreach (var name in names) PublishPet(name);
         Open(eScene.Trade, new TradeScene(kit, PublishedPet(1001)));
+        GameHost.Click("Trade/TheirPets/Grid/Pickle/ButtonRemove");
+        Assert.Empty(Names("TheirPets"));
+        GameHost.Click("Trade/SendButton");
+        GameHost.Frames(3);
+        Assert.False(SceneLoaded("Option"));
         Choose("AddMyPetButton", names);
         Assert.True(Active("Trade/SelectPets"));
         Assert.True(Active("Trade/SelectPets/PetList/Pet7/Warning"));
@@ -160,6 +165,26 @@ public class TradeTests : GameTest
         Assert.Equal("This trade is already over.", Text("Trade/StateText"));
         Assert.Equal(pip, Owner(1001));
         Assert.Equal(kit, Owner(1003));
+    }
+
+    [Fact]
+    public void AnAcceptOfAPetTradedAwayMeanwhileIsRefused()
+    {
+        var (pip, kit) = TwoPlayers();
+        OfferFor(1003, "Biscuit");
+        var first = TradeId(pip);
+        OfferFor(1003, "Biscuit");
+        var second = TradeId(pip);
+        SignInAgain("kit@example.com");
+        Review(first);
+        Confirm("AcceptButton");
+        Until(() => Text("Trade/StateText") == "Accepted");
+        Review(second);
+        Confirm("AcceptButton");
+        Until(() => Text("Trade/StateText") == "A pet of this trade has another owner now.");
+        Assert.Equal("\"Pending\"", Backend.Json("trade/master/" + second + "/state"));
+        Assert.Equal(kit, Owner(1001));
+        Assert.Equal(pip, Owner(1003));
     }
 
     [Fact]
