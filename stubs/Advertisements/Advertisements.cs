@@ -1,7 +1,6 @@
 // Stand-in for the ad plug-in (an ad service): a rewarded video is always available and always watched to the end,
 // so the reward path runs; RemoveAds is recorded.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.Advertisements
 {
@@ -11,14 +10,12 @@ namespace UnityEngine.Advertisements
         public static Advertisements Instance { get { return instance ?? (instance = new Advertisements()); } }
         public static void Reset() { instance = null; }
 
-        public int VideosShown { get; private set; }
         public bool AdsRemoved { get; private set; }
 
         public bool IsRewardVideoAvailable() { return true; }
 
         public void ShowRewardedVideo(Action<bool, string> completeMethod)
         {
-            VideosShown++;
             Debug.Log("[Ads] rewarded video shown");
             completeMethod(true, "StandIn");
         }

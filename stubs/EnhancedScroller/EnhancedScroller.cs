@@ -20,18 +20,14 @@ namespace EnhancedUI.EnhancedScroller
 
     public class EnhancedScrollerCellView : MonoBehaviour
     {
-        public string cellIdentifier;
         [NonSerialized] public int dataIndex;
-        [NonSerialized] public int cellIndex;
-        [NonSerialized] public bool active;
         internal EnhancedScrollerCellView prefab;
-        public virtual void RefreshCellView() { }
     }
 
     [RequireComponent(typeof(ScrollRect))]
     public class EnhancedScroller : MonoBehaviour
     {
-        public enum TweenType { immediate, linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInOutExpo }
+        public enum TweenType { immediate, easeInOutExpo }
 
         public IEnhancedScrollerDelegate Delegate { get; set; }
         public ScrollerScrolledDelegate scrollerScrolled;
@@ -94,8 +90,7 @@ namespace EnhancedUI.EnhancedScroller
             {
                 if (shown.Any(c => c.dataIndex == index)) continue;
                 var cell = Delegate.GetCellView(this, index, index);
-                cell.dataIndex = cell.cellIndex = index;
-                cell.active = true;
+                cell.dataIndex = index;
                 shown.Add(cell);
             }
             foreach (var cell in shown.OrderBy(c => c.dataIndex)) cell.transform.SetAsLastSibling();
@@ -103,7 +98,6 @@ namespace EnhancedUI.EnhancedScroller
 
         void Recycle(EnhancedScrollerCellView cell)
         {
-            cell.active = false;
             cell.gameObject.SetActive(false);
             recycled.Add(cell);
         }

@@ -9,17 +9,13 @@ namespace Firebase.Auth
     public sealed class FirebaseUser
     {
         public string UserId { get; internal set; }
-        public string Email { get; internal set; }
-        public bool IsAnonymous { get; internal set; }
     }
 
     public sealed class FirebaseAuth
     {
         static FirebaseAuth instance;
         public static FirebaseAuth DefaultInstance { get { return instance ?? (instance = new FirebaseAuth()); } }
-        public FirebaseUser CurrentUser { get; private set; }
-
-        static Task<FirebaseUser> Fail(string message) { return Task.FromException<FirebaseUser>(new FirebaseException(1, message)); }
+        static Task<FirebaseUser> Fail(string message) { return Task.FromException<FirebaseUser>(new FirebaseException(message)); }
 
         public Task<FirebaseUser> CreateUserWithEmailAndPasswordAsync(string email, string password)
         {
@@ -27,14 +23,14 @@ namespace Firebase.Auth
                 return Fail("The email address is already in use by another account.");
             var account = new Backend.Account { UserId = Backend.NewUserId(), Email = email, Password = password };
             Backend.Accounts.Add(account);
-            return Task.FromResult(CurrentUser = account.User());
+            return Task.FromResult(account.User());
         }
 
         public Task<FirebaseUser> SignInAnonymouslyAsync()
         {
             var account = new Backend.Account { UserId = Backend.NewUserId() };
             Backend.Accounts.Add(account);
-            return Task.FromResult(CurrentUser = account.User());
+            return Task.FromResult(account.User());
         }
 
         public Task<FirebaseUser> SignInWithEmailAndPasswordAsync(string email, string password)
@@ -42,7 +38,7 @@ namespace Firebase.Auth
             var account = Backend.Accounts.FirstOrDefault(a => a.Email != null && string.Equals(a.Email, email, StringComparison.OrdinalIgnoreCase));
             if (account == null) return Fail("There is no user record corresponding to this identifier.");
             if (account.Password != password) return Fail("The password is invalid.");
-            return Task.FromResult(CurrentUser = account.User());
+            return Task.FromResult(account.User());
         }
 
         public Task SendPasswordResetEmailAsync(string email)
@@ -52,8 +48,5 @@ namespace Firebase.Auth
             Backend.SentResetMails.Add(email);
             return Task.CompletedTask;
         }
-
-        public void SignOut() { CurrentUser = null; }
-        internal void Forget() { CurrentUser = null; }
     }
 }

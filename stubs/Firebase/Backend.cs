@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using Firebase.Auth;
 using Firebase.Database;
-using Firebase.Storage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -18,10 +17,9 @@ namespace Firebase
         public sealed class Account
         {
             public string UserId, Email, Password;
-            internal FirebaseUser User() { return new FirebaseUser { UserId = UserId, Email = Email, IsAnonymous = Email == null }; }
+            internal FirebaseUser User() { return new FirebaseUser { UserId = UserId }; }
         }
 
-        public const string Bucket = "YOUR_PROJECT_ID.appspot.com";
         public static readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
         public static readonly List<Account> Accounts = new List<Account>();
         public static readonly List<string> SentResetMails = new List<string>();
@@ -39,14 +37,12 @@ namespace Firebase
             LoadFiles(Path.Combine(AppContext.BaseDirectory, "Firebase", "seed-storage"));
             Accounts.Clear();
             SentResetMails.Clear();
-            FirebaseAuth.DefaultInstance.Forget();
         }
 
-        /// <summary>Drops what a client session holds on the servers: its listeners and its sign-in.</summary>
+        /// <summary>Drops what a client session holds on the servers: its listeners.</summary>
         public static void Disconnect()
         {
             FirebaseDatabase.DefaultInstance.listening.Clear();
-            FirebaseAuth.DefaultInstance.Forget();
         }
 
         /// <summary>Loads what a data folder holds (database.json, accounts.json, storage/); the seed where it holds nothing.</summary>
@@ -89,11 +85,6 @@ namespace Firebase
         {
             const string letters = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
             return new string(Enumerable.Range(0, 28).Select(_ => letters[ids.Next(letters.Length)]).ToArray());
-        }
-
-        internal static string DownloadUrlOf(string path)
-        {
-            return "https://firebasestorage.googleapis.com/v0/b/" + Bucket + "/o/" + Uri.EscapeDataString(path) + "?alt=media";
         }
 
         /// <summary>The file path a storage URL names, or null for any other URL.</summary>

@@ -14,8 +14,7 @@ namespace Firebase
 {
     public class FirebaseException : Exception
     {
-        public FirebaseException(int errorCode, string message) : base(message) { ErrorCode = errorCode; }
-        public int ErrorCode { get; private set; }
+        public FirebaseException(string message) : base(message) { }
     }
 }
 
@@ -219,7 +218,6 @@ namespace Firebase.Database
 
     public class DatabaseError
     {
-        public string Message { get; internal set; }
     }
 
     public class ValueChangedEventArgs : EventArgs
@@ -269,8 +267,6 @@ namespace Firebase.Database
         internal DatabaseReference(FirebaseDatabase db, string[] path) : base(db, path) { }
 
         public string Key { get { return path.Length == 0 ? null : path[path.Length - 1]; } }
-        public DatabaseReference Parent { get { return path.Length == 0 ? null : new DatabaseReference(db, path.Take(path.Length - 1).ToArray()); } }
-        public DatabaseReference Root { get { return db.RootReference; } }
         public DatabaseReference Child(string pathString) { return new DatabaseReference(db, path.Concat(FirebaseDatabase.Split(pathString)).ToArray()); }
         public DatabaseReference Push() { return Child(db.NewPushKey()); }
         public override string ToString() { return "/" + string.Join("/", path); }
@@ -290,8 +286,6 @@ namespace Firebase.Database
             return FirebaseDatabase.Done(true);
         }
 
-        public Task RemoveValueAsync() { return SetValueAsync(null); }
-
         /// <summary>Each key is a path below this reference; all of them are written together.</summary>
         public Task UpdateChildrenAsync(IDictionary<string, object> update)
         {
@@ -304,7 +298,7 @@ namespace Firebase.Database
         /// <summary>The handler sees the current value once; a success writes what it left in the data.</summary>
         public Task<DataSnapshot> RunTransaction(Func<MutableData, TransactionResult> transaction, bool fireLocalEvents)
         {
-            var data = new MutableData(Key, FirebaseDatabase.ToValue(db.Read(path)));
+            var data = new MutableData(FirebaseDatabase.ToValue(db.Read(path)));
             TransactionResult result;
             try { result = transaction(data); }
             catch (Exception e) { return Task.FromException<DataSnapshot>(e); }
@@ -326,8 +320,6 @@ namespace Firebase.Database
         public string Key { get { return Reference.Key; } }
         public object Value { get { return FirebaseDatabase.ToValue(token); } }
         public bool Exists { get { return token != null; } }
-        public bool HasChildren { get { return token is JObject; } }
-        public long ChildrenCount { get { return token is JObject obj ? obj.Count : 0; } }
         public IEnumerable<DataSnapshot> Children
         {
             get
@@ -336,7 +328,6 @@ namespace Firebase.Database
                 return FirebaseDatabase.Ordered(obj).Select(p => new DataSnapshot(Reference.Child(p.Name), p.Value)).ToList();
             }
         }
-        public bool HasChild(string path) { return Child(path).Exists; }
         public DataSnapshot Child(string path)
         {
             JToken node = token;
@@ -348,15 +339,8 @@ namespace Firebase.Database
 
     public class MutableData
     {
-        internal MutableData(string key, object value)
-        {
-            Key = key;
-            Value = value;
-        }
-        public string Key { get; private set; }
+        internal MutableData(object value) { Value = value; }
         public object Value { get; set; }
-        public bool HasChildren { get { return Value is IDictionary || Value is IList; } }
-        public long ChildrenCount { get { return Value is ICollection c ? c.Count : 0; } }
     }
 
     public class TransactionResult

@@ -1,6 +1,5 @@
 // Replacement for the LoopScrollRect package: a scroll view that makes its items from a prefab as they come into
 // view and removes those that leave it; a subclass says how items are measured and placed along its axis.
-using UnityEngine;
 
 namespace UnityEngine.UI
 {
@@ -28,15 +27,6 @@ namespace UnityEngine.UI
                 scrolled = GetDimension(new Vector2(0f, (1f - v.y) * ContentSize()));
                 Refill();
             });
-        }
-
-        /// <summary>Starts again from the first item and fills the view.</summary>
-        public void RefillCells()
-        {
-            foreach (Transform child in content) DestroyImmediate(child.gameObject);
-            itemTypeStart = itemTypeEnd = 0;
-            scrolled = 0f;
-            Refill();
         }
 
         void Refill()

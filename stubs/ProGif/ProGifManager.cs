@@ -1,5 +1,5 @@
-// Stand-in for the GIF recorder plug-in (a device feature): it records what it is told; a stopped recording is
-// "saved" as a small file it keeps and answers with its path.
+// Stand-in for the GIF recorder plug-in (a device feature): a stopped recording is "saved" as a small file it keeps
+// and answers with its path.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,9 +12,6 @@ public class ProGifManager
 
     /// <summary>The files saved so far, by path.</summary>
     public static readonly Dictionary<string, byte[]> Saved = new Dictionary<string, byte[]>();
-    public bool IsRecording { get; private set; }
-    public Camera RecordingCamera { get; private set; }
-    public Image PlayingTarget { get; private set; }
     float length;
 
     public static void Reset() { instance = null; Saved.Clear(); }
@@ -23,14 +20,11 @@ public class ProGifManager
 
     public void StartRecord(Camera camera, Action<float> onRecordProgress, Action onRecordDurationMax, bool autoClear)
     {
-        RecordingCamera = camera;
-        IsRecording = true;
         onRecordProgress?.Invoke(0f);
     }
 
     public void StopAndSaveRecord(Action onStartSave, Action<int, float> onSaveProgress, Action<int, string> onFileSaved, string filename)
     {
-        IsRecording = false;
         onStartSave?.Invoke();
         var id = Saved.Count + 1;
         var path = "ProGif/" + (string.IsNullOrEmpty(filename) ? "recording_" + id : filename) + ".gif";
@@ -39,11 +33,10 @@ public class ProGifManager
         onFileSaved?.Invoke(id, path);
     }
 
-    public void Clear() { RecordingCamera = null; }
+    public void Clear() { }
 
     public void PlayGif(string gifPath, Image targetImage, Action<float> onLoading, bool optimizeMemory)
     {
-        PlayingTarget = targetImage;
         onLoading?.Invoke(1f);
     }
 }

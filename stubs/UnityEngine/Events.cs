@@ -14,7 +14,6 @@ namespace UnityEngine.Events
         /// <summary>Calls set up by the scene: a target object, a method name and an optional fixed argument.</summary>
         internal readonly List<(Object target, string method, object argument)> persistent = new List<(Object, string, object)>();
         public void AddPersistentListener(Object target, string method, object argument = null) { persistent.Add((target, method, argument)); }
-        public int GetPersistentEventCount() { return persistent.Count; }
 
         protected void InvokePersistent(object[] args)
         {
@@ -35,7 +34,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke()
         {
@@ -48,8 +46,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });

@@ -1,6 +1,5 @@
 // Stand-in for the engine's immediate-mode GUI: labels drawn in OnGUI are recorded for the host to show.
 using System.Collections.Generic;
-using UnityEngine.StandIn;
 
 namespace UnityEngine
 {

@@ -6,9 +6,9 @@ using BigGustave;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+    public enum FilterMode { Point = 0, Bilinear = 1 }
     public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
     public enum SpriteMeshType { FullRect = 0, Tight = 1 }
 
     public class Texture : Object
@@ -70,7 +70,6 @@ namespace UnityEngine
         public Color32[] GetPixels32() { return Array.ConvertAll(pixels, c => (Color32)c); }
         public void SetPixels32(Color32[] colors) { SetPixels(Array.ConvertAll(colors, c => (Color)c)); }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         public bool Resize(int newWidth, int newHeight)
         {
             width = newWidth;
@@ -126,7 +125,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-        public void Release() { }
     }
 
     public class Sprite : Object
@@ -153,7 +151,6 @@ namespace UnityEngine
 
     public class Renderer : Behaviour
     {
-        public int sortingOrder { get; set; }
     }
 
     public class SpriteRenderer : Renderer
@@ -161,8 +158,6 @@ namespace UnityEngine
         [SerializeField] Sprite m_Sprite;
         [SerializeField] Color m_Color = Color.white;
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool flipX { get; set; }
     }
 
     public class ParticleSystem : Component
@@ -175,9 +170,6 @@ namespace UnityEngine
         }
         [SerializeField] bool emitting;
         public EmissionModule emission { get { return new EmissionModule(this); } }
-        public bool isPlaying { get { return emitting; } }
-        public void Play() { emitting = true; }
-        public void Stop() { emitting = false; }
     }
 
     /// <summary>A camera that draws nothing; its view maps the world plainly: x and y across a view of

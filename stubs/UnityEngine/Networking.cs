@@ -8,7 +8,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         public byte[] data { get; internal set; }
-        public string text { get { return data == null ? null : System.Text.Encoding.UTF8.GetString(data); } }
     }
 
     public class DownloadHandlerTexture : DownloadHandler
@@ -24,10 +23,7 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public class UnityWebRequest : IDisposable
     {
@@ -35,10 +31,8 @@ namespace UnityEngine.Networking
         public string url { get; private set; }
         public DownloadHandler downloadHandler { get; set; }
         public bool isNetworkError { get; private set; }
-        public bool isHttpError { get { return false; } }
         public bool isDone { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
 
         public static UnityWebRequest Get(string url) { return new UnityWebRequest(url) { downloadHandler = new DownloadHandler() }; }
 
@@ -52,12 +46,11 @@ namespace UnityEngine.Networking
             }
             else
             {
-                responseCode = 200;
                 if (downloadHandler == null) downloadHandler = new DownloadHandler();
                 downloadHandler.data = bytes;
             }
             isDone = true;
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            var op = new UnityWebRequestAsyncOperation();
             op.Finish();
             return op;
         }
@@ -77,10 +70,6 @@ namespace UnityEngine
             request.SendWebRequest();
         }
         public override bool keepWaiting { get { return !request.isDone; } }
-        public bool isDone { get { return request.isDone; } }
-        public string error { get { return request.error; } }
-        public byte[] bytes { get { return request.downloadHandler.data; } }
-        public string text { get { return request.downloadHandler.text; } }
         public Texture2D texture { get { return ((Networking.DownloadHandlerTexture)request.downloadHandler).texture; } }
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
         public void Dispose() { }

@@ -18,7 +18,6 @@ namespace UnityEngine
         string objectName = string.Empty;
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
-        public int GetInstanceID() { return id; }
 
         internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
         public static bool operator ==(Object a, Object b)
@@ -35,11 +34,7 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t = 0f) { Engine.Destroy(obj, t); }
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target) { Engine.DontDestroyOnLoad(target); }
-
-        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, false, null, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Engine.Clone(original, parent, worldPositionStays, null, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, null, true, position, rotation); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, true, position, rotation); }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
@@ -59,17 +54,11 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
             Engine.Attach(this, new RectTransform());
             Engine.Register(this);
-        }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var type in components) AddComponent(type);
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
@@ -87,7 +76,6 @@ namespace UnityEngine
         public Scene scene { get { return new Scene(transform.root.gameObject.sceneData); } }
 
         public void SetActive(bool value) { Engine.SetActive(this, value); }
-        public bool CompareTag(string t) { return tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type) { return Engine.AddComponent(this, type); }
@@ -132,11 +120,6 @@ namespace UnityEngine
         {
             return Engine.AllObjects().Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject Find(string name)
-        {
-            return Engine.AllObjects().FirstOrDefault(go => go.activeInHierarchy && go.name == name);
-        }
     }
 
     public class Component : Object
@@ -148,10 +131,8 @@ namespace UnityEngine
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
         public bool CompareTag(string t) { return owner.tag == t; }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
@@ -181,9 +162,6 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)method.Invoke(this, null));
         }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, routine); }
-        public void Invoke(string methodName, float time) { StartCoroutine(Engine.Delayed(this, methodName, time)); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }

@@ -6,16 +6,13 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0 }
 
     public class Rigidbody : Component
     {
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
         public bool detectCollisions { get; set; } = true;
-        public float mass { get; set; } = 1f;
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
         public readonly List<Vector3> Forces = new List<Vector3>();
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         /// <summary>Moves the body at the next physics step, after every FixedUpdate of the frame has run.</summary>
@@ -36,8 +33,6 @@ namespace UnityEngine
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
     }
     public class BoxCollider : Collider { }
-    public class SphereCollider : Collider { }
-    public class CapsuleCollider : Collider { }
 
     public class Joint : Component
     {
@@ -56,11 +51,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; set; }
         public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
-        public Vector3 relativeVelocity { get; set; }
-        public Collider collider { get { return gameObject == null ? null : gameObject.GetComponent<Collider>(); } }
-        public Transform transform { get { return gameObject == null ? null : gameObject.transform; } }
-        public Rigidbody rigidbody { get { return gameObject == null ? null : gameObject.GetComponent<Rigidbody>(); } }
-        public ContactPoint GetContact(int index) { return contacts[index]; }
     }
 
     public struct RaycastHit
@@ -76,17 +66,7 @@ namespace UnityEngine
     public struct LayerMask
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "LayerBG" };
-        public int value { get; set; }
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
         public static int NameToLayer(string layerName) { return System.Array.IndexOf(names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : string.Empty; }
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var n in layerNames) { var layer = NameToLayer(n); if (layer >= 0) mask |= 1 << layer; }
-            return mask;
-        }
     }
 
     public static class Physics
@@ -102,14 +82,6 @@ namespace UnityEngine
             var point = Pointer.WorldPoint ?? target.transform.position;
             hitInfo = new RaycastHit { point = point, collider = collider, normal = -ray.direction, distance = Vector3.Distance(ray.origin, point) };
             return true;
-        }
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(ray, out RaycastHit hit, maxDistance, layerMask);
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
         }
     }
 }

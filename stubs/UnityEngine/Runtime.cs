@@ -17,11 +17,8 @@ namespace UnityEngine
         public static float deltaTime { get { return inFixedUpdate ? fixedDeltaTime : frameDeltaTime * timeScale; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get { return (float)scaledNow; } }
-        public static float unscaledTime { get { return (float)realNow; } }
-        public static float unscaledDeltaTime { get { return frameDeltaTime; } }
         public static float realtimeSinceStartup { get { return (float)realNow; } }
         public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get { return Engine.FrameCount; } }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -42,14 +39,11 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; internal set; }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
         public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return buttonDown[button]; }
         public static bool GetMouseButton(int button) { return buttonHeld[button]; }
         public static bool GetMouseButtonUp(int button) { return buttonUp[button]; }
         public static int touchCount { get { return touchList.Count; } }
         public static Touch GetTouch(int index) { return touchList[index]; }
-        public static Touch[] touches { get { return touchList.ToArray(); } }
-        public static bool anyKeyDown { get { return keysDown.Count > 0 || buttonDown.Any(b => b); } }
 
         internal static void EndFrame()
         {
@@ -68,17 +62,12 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Engine.Write(Text(message), false); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogWarning(object message) { Engine.Write("Warning: " + Text(message), false); }
         public static void LogError(object message) { Engine.Write("Error: " + Text(message), true); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { Engine.Write("Exception: " + exception, true); }
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, tvOS = 31 }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, LinuxPlayer = 13, tvOS = 31 }
 
     public static class Application
     {
@@ -87,9 +76,6 @@ namespace UnityEngine
         public static string version { get { return "0.1"; } }
         public static string identifier { get { return "com.example.petgame"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static string persistentDataPath { get { return Path.Combine(Path.GetTempPath(), "petgame-data"); } }
         public static void Quit()
         {
             QuitRequested = true;
@@ -106,10 +92,8 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, object> values = new Dictionary<string, object>();
         public static int GetInt(string key, int defaultValue = 0) { return values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
         public static void SetInt(string key, int value) { values[key] = value; }
-        public static void SetFloat(string key, float value) { values[key] = value; }
         public static void SetString(string key, string value) { values[key] = value; }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteKey(string key) { values.Remove(key); }
@@ -131,14 +115,12 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
-        public static float dpi { get { return 320f; } }
     }
 
     public static class SystemInfo
     {
         public static string deviceModel { get { return "Stand-in device"; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static string deviceUniqueIdentifier { get { return "stand-in-device"; } }
     }
 
     public static class Caching
@@ -150,19 +132,14 @@ namespace UnityEngine
     {
         public TextAsset(string text) { this.text = text; }
         public string text { get; private set; }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
         public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
     }
 
-    public class AudioClip : Object
-    {
-        public float length { get { return 0f; } }
-    }
+    public class AudioClip : Object { }
 
     /// <summary>Loads the files under the build's Resources folder: text as TextAsset, PNG as Texture2D or Sprite, any other file as AudioClip.</summary>
     public static class Resources
@@ -171,7 +148,6 @@ namespace UnityEngine
         static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static Object Load(string path, Type type)
         {
             var dir = Path.GetDirectoryName(Path.Combine(Root, path));
@@ -241,9 +217,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute
@@ -251,7 +225,6 @@ namespace UnityEngine
         public readonly Type m_Type0;
         public RequireComponent(Type type) { m_Type0 = type; }
     }
-    [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } }
 
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
@@ -281,8 +254,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Finish()
         {
@@ -293,9 +264,8 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Escape = 27,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow
+        A = 97, C, D, E, F, I, O, P, Q, R, S, T, U, W, Y
     }
 }

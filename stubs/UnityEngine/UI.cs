@@ -1,11 +1,10 @@
 // Stand-in for the engine's UI controls (UnityEngine.UI), written from how the scripts call them.
-using System;
 using UnityEngine.Events;
 
 namespace UnityEngine
 {
     public class Canvas : Behaviour { }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft }
 }
 
 namespace UnityEngine.EventSystems
@@ -33,28 +32,16 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Sprite overrideSprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-        public bool preserveAspect { get; set; }
-        public Type type { get; set; }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        [SerializeField] Texture m_Texture;
-        public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
     }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = string.Empty;
         public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
-        public int fontSize { get; set; } = 14;
-        public TextAnchor alignment { get; set; }
     }
 
     public struct ColorBlock
@@ -73,7 +60,6 @@ namespace UnityEngine.UI
         [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
-        public Graphic targetGraphic { get { return GetComponent<Graphic>(); } }
         public bool IsInteractable() { return m_Interactable; }
     }
 
@@ -94,7 +80,6 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
         [SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
-        public ToggleGroup group { get; set; }
         public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public bool isOn
         {
@@ -110,7 +95,6 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        public bool allowSwitchOff { get; set; }
     }
 
     public class Slider : Selectable
@@ -150,7 +134,6 @@ namespace UnityEngine.UI
         public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public int characterLimit { get; set; }
         public string text
         {
             get { return m_Text; }
@@ -172,9 +155,6 @@ namespace UnityEngine.UI
         public RectTransform viewport;
         [SerializeField] Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-        public bool horizontal { get; set; }
-        public bool vertical { get; set; } = true;
-        public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public Vector2 normalizedPosition
         {
@@ -186,11 +166,6 @@ namespace UnityEngine.UI
             get { return m_NormalizedPosition.y; }
             set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
         }
-        public float horizontalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.x; }
-            set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
-        }
     }
 
     public class Shadow : UIBehaviour
@@ -199,23 +174,18 @@ namespace UnityEngine.UI
         public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; } }
     }
     public class Outline : Shadow { }
-    public class Mask : UIBehaviour { }
     public class LayoutElement : UIBehaviour
     {
-        public float preferredHeight = -1f, preferredWidth = -1f;
+        public float preferredHeight = -1f;
     }
     public abstract class LayoutGroup : UIBehaviour { }
     public class HorizontalLayoutGroup : LayoutGroup { }
-    public class VerticalLayoutGroup : LayoutGroup { }
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public enum Constraint { FixedColumnCount }
         public Vector2 cellSize = new Vector2(100f, 100f);
-        public Vector2 spacing;
         public Constraint constraint = Constraint.FixedColumnCount;
-        public int constraintCount = 1;
     }
-    public class ContentSizeFitter : UIBehaviour { }
 
     public static class LayoutUtility
     {
@@ -223,11 +193,6 @@ namespace UnityEngine.UI
         {
             var element = rect.GetComponent<LayoutElement>();
             return element != null && element.preferredHeight >= 0f ? element.preferredHeight : rect.sizeDelta.y;
-        }
-        public static float GetPreferredWidth(RectTransform rect)
-        {
-            var element = rect.GetComponent<LayoutElement>();
-            return element != null && element.preferredWidth >= 0f ? element.preferredWidth : rect.sizeDelta.x;
         }
     }
 

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-    public enum EaseType { linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInCirc, easeOutCirc, easeInOutCirc, spring, punch }
+    public enum EaseType { easeInOutCirc }
 
     string kind;
     Hashtable args;
@@ -20,7 +20,6 @@ public class iTween : MonoBehaviour
 
     public static void ScaleTo(GameObject target, Vector3 scale, float time) { ScaleTo(target, Hash("scale", scale, "time", time)); }
     public static void ScaleTo(GameObject target, Hashtable args) { Launch(target, "scale", args); }
-    public static void MoveTo(GameObject target, Vector3 position, float time) { MoveTo(target, Hash("position", position, "time", time)); }
     public static void MoveTo(GameObject target, Hashtable args) { Launch(target, "move", args); }
 
     static void Launch(GameObject target, string kind, Hashtable args)

@@ -5,26 +5,23 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
-using UnityEngine.Purchasing.Security;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum ProductType { Consumable }
+    public enum InitializationFailureReason { PurchasingUnavailable }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public enum PurchaseProcessingResult { Complete }
 
     public class ProductDefinition
     {
         public string id { get; internal set; }
         public string storeSpecificId { get { return id; } }
-        public ProductType type { get; internal set; }
     }
 
     public class ProductMetadata
     {
         public string localizedPriceString { get { return "--"; } }
-        public string localizedTitle { get; internal set; }
     }
 
     public class Product
@@ -33,7 +30,6 @@ namespace UnityEngine.Purchasing
         public ProductMetadata metadata { get; internal set; }
         public bool availableToPurchase { get { return true; } }
         public string receipt { get; internal set; }
-        public bool hasReceipt { get { return receipt != null; } }
         public string transactionID { get; internal set; }
         public override string ToString() { return definition.id; }
     }
@@ -43,7 +39,6 @@ namespace UnityEngine.Purchasing
         internal readonly List<Product> items = new List<Product>();
         public Product WithID(string id) { return items.FirstOrDefault(p => p.definition.id == id); }
         public Product WithStoreSpecificID(string id) { return WithID(id); }
-        public Product[] all { get { return items.ToArray(); } }
     }
 
     public class PurchaseEventArgs
@@ -63,7 +58,7 @@ namespace UnityEngine.Purchasing
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition { id = id, type = type });
+            products.Add(new ProductDefinition { id = id });
             return this;
         }
     }
@@ -96,7 +91,7 @@ namespace UnityEngine.Purchasing
         {
             var controller = new StandInStore(listener);
             foreach (var definition in builder.products)
-                controller.products.items.Add(new Product { definition = definition, metadata = new ProductMetadata { localizedTitle = definition.id } });
+                controller.products.items.Add(new Product { definition = definition, metadata = new ProductMetadata() });
             listener.OnInitialized(controller, controller);
         }
     }
@@ -157,7 +152,7 @@ namespace UnityEngine.Purchasing
 
         void PurchaseProduct()
         {
-            var product = new Product { definition = new ProductDefinition { id = productId, type = ProductType.Consumable }, metadata = new ProductMetadata { localizedTitle = productId } };
+            var product = new Product { definition = new ProductDefinition { id = productId }, metadata = new ProductMetadata() };
             StandInStore.Purchase(product, onPurchaseComplete.Invoke, (p, reason) => onPurchaseFailed.Invoke(p));
         }
     }

@@ -95,7 +95,7 @@ namespace UnityEngine.StandIn
         static void Send(GameObject go, EventTriggerType type, Vector2 screen)
         {
             if (go == null) return;
-            var data = new PointerEventData(EventSystem.current) { position = screen, pointerPress = pressed };
+            var data = new PointerEventData(EventSystem.current) { position = screen };
             for (var t = go.transform; t != null; t = t.parent)
             {
                 var trigger = t.GetComponent<EventTrigger>();
