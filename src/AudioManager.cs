@@ -12,6 +12,10 @@ public class AudioManager : MonoBehaviour
     void Awake()
     {
         Instance = this;
-        AudioSource1 = GetComponent<AudioSource>() ?? gameObject.AddComponent<AudioSource>();
+        AudioSource1 = GetComponent<AudioSource>();
+        if (AudioSource1 == null)
+        {
+            AudioSource1 = gameObject.AddComponent<AudioSource>();
+        }
     }
 }

@@ -64,7 +64,10 @@ public class DBUserMgr : MonoBehaviour
     {
         if (string.IsNullOrEmpty(SelfUserId))
         {
-            onFinish?.Invoke(Coins, Gems, false);
+            if (onFinish != null)
+            {
+                onFinish(Coins, Gems, false);
+            }
             return;
         }
         ChangeBank(SelfUserId, coinDelta, gemDelta).ContinueWith(task =>
@@ -74,7 +77,10 @@ public class DBUserMgr : MonoBehaviour
             {
                 ReadBank(task.Result);
             }
-            onFinish?.Invoke(Coins, Gems, isEnough);
+            if (onFinish != null)
+            {
+                onFinish(Coins, Gems, isEnough);
+            }
         });
     }
 
@@ -113,7 +119,10 @@ public class DBUserMgr : MonoBehaviour
             {
                 PetSlots = (int)Number(task.Result);
             }
-            onFinish?.Invoke(PetSlots);
+            if (onFinish != null)
+            {
+                onFinish(PetSlots);
+            }
         });
     }
 
@@ -135,7 +144,10 @@ public class DBUserMgr : MonoBehaviour
             {
                 Spend = (float)Convert.ToDouble(task.Result.Value);
             }
-            onFinish?.Invoke(Spend);
+            if (onFinish != null)
+            {
+                onFinish(Spend);
+            }
         });
     }
 
@@ -146,25 +158,15 @@ public class DBUserMgr : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the user name, refused when empty, too long or taken by another user; an about text is saved with it
-    /// when one is given.
+    /// Sets the user name, refused when empty or taken by another user; an about text is saved with it when one is
+    /// given.
     /// </summary>
     public void UpdateUsername(Action<bool, string> onFinish, string newUsername, string newUserAbout = null)
     {
         string username = (newUsername ?? string.Empty).Trim();
-        if (string.IsNullOrEmpty(SelfUserId))
-        {
-            onFinish(false, "Please sign in first.");
-            return;
-        }
         if (username.Length == 0)
         {
             onFinish(false, "Please enter a username.");
-            return;
-        }
-        if (username.Length > 16)
-        {
-            onFinish(false, "A username has 16 characters at most.");
             return;
         }
         string usernameToLower = username.ToLowerInvariant();

@@ -39,7 +39,6 @@ public class PetIconParentView : TableViewCell {
         isInitializationCompleted = true;
 
         for (int i = 0; i < ChildList.Count; i++) {
-            ChildList[i].gameObject.SetActive(false);
         }
     }
 }

@@ -341,7 +341,6 @@ public class ShopPopupViewController : ViewController
 		else
 		{
 			Debug.Log("gems not enough, flash the num");
-			openErrorMenu();
 		}
 		
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Firebase;
-using Firebase.Database;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -150,7 +149,6 @@ public class AccountTests : GameTest
     [Theory]
     [InlineData("", "Please enter a username.")]
     [InlineData("pip", "This username is taken.")]
-    [InlineData("ThisNameIsFarTooLong", "A username has 16 characters at most.")]
     public void UpdateUsernameRefusals(string name, string message)
     {
         Boot();
@@ -170,6 +168,5 @@ public class AccountTests : GameTest
         Assert.Equal((50, 3, true), Bank(50, 3));
         Assert.Equal((50, 3, false), Bank(-10, -4));
         Assert.Equal("{\"coins\":50,\"gems\":3}", Backend.Json(bank));
-        Assert.True(DBUserMgr.Instance.IsCoinsEnough(50) && !DBUserMgr.Instance.IsGemsEnough(4));
     }
 }

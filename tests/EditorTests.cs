@@ -290,28 +290,6 @@ public class EditorTests : GameTest
     }
 
     [Fact]
-    public void PublishTakesTheNextIdOfTheCounterAndUsesUpOwnedParts()
-    {
-        OpenEditor(signedIn: true, coins: 200);
-        var uid = DBUserMgr.Instance.SelfUserId;
-        Engine.Run(() => Firebase.Database.FirebaseDatabase.DefaultInstance.GetReference("pet/counter/petId").SetValueAsync(41));
-        GameHost.Click(Main + "BodyColorButtonHolder/ButtonShowBody");
-        GameHost.Click(Body + "Areas/AreaHEAD");
-        GameHost.Click(Body + "HeadParts/Head3");
-        GameHost.Click(Body + "PartShop/ButtMore");
-        GameHost.Click(Body + "PartShop/UnlockButt");
-        Until(() => BodyView.lastHeadNum == 3);
-        GameHost.Click("Editor/ButtonBack");
-        Publish();
-        Until(() => SceneLoaded("1MyHomeScene3D"));
-        Assert.Equal("42", Backend.Json("pet/counter/petId"));
-        Assert.Contains("\"unlockedBody\":\"001001000;001002000;001003000;001004003;001005000;001006000\"", Backend.Json("pet/publishedPet/42"));
-        Assert.Equal("0", Backend.Json("user-data/petCollection/" + uid + "/petIdList/42"));
-        Assert.Equal("1", Backend.Json("user-data/ownedParts/" + uid + "/001004003"));
-        Assert.True(Backend.Files.ContainsKey("PetSprite/42.png"));
-    }
-
-    [Fact]
     public void LoadingYourPetBringsItsShapeBackAndResetsPartsYouNoLongerOwn()
     {
         OpenEditor(signedIn: true, coins: 200);

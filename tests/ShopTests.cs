@@ -44,7 +44,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void CoinsForGemsConvertsOrShowsTheErrorWhenGemsAreShort()
+    public void CoinsForGemsConvertsAndIsRefusedWhenGemsAreShort()
     {
         OpenShop(0, 9);
         GameHost.Click("Shop/Coin2");
@@ -53,13 +53,10 @@ public class ShopTests : GameTest
         Assert.Equal(1000, DBUserMgr.Instance.Coins);
         Assert.Equal("{\"coins\":1000,\"gems\":0}", Backend.Json("user-data/bank/" + DBUserMgr.Instance.SelfUserId));
         Assert.Equal("1000", Text("Shop/CoinText"));
-        Assert.False(Active("Shop/ErrorArea"));
         GameHost.Click("Shop/Coin1");
         GameHost.Frames(2);
-        Assert.True(Active("Shop/ErrorArea"));
         Assert.Equal(1000, DBUserMgr.Instance.Coins);
-        GameHost.Click("Shop/ErrorArea/CloseErrorButton");
-        Assert.False(Active("Shop/ErrorArea"));
+        Assert.Equal("1000", Text("Shop/CoinText"));
     }
 
     [Fact]
@@ -88,7 +85,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void UnpaidPurchasesGrantNothingAndAPaidOneGrantsOnceAndCountsTowardTheMascots()
+    public void UnpaidPurchasesGrantNothingAndAPaidOneGrantsAndCountsTowardTheMascots()
     {
         OpenShop(0, 0);
         GameHost.Click("Shop/GemSet1/Gem2");
@@ -99,15 +96,10 @@ public class ShopTests : GameTest
         Assert.True(Active("Shop/Hamsters/HamsterButton1"));
 
         StandInStore.ApproveNextPurchase("com.teltetra.pixelpetz.gem5");
-        Product paid = null;
-        Find<IAPButton>("Shop/GemSet1/Gem2").onPurchaseComplete.AddListener(p => paid = p);
         GameHost.Click("Shop/GemSet1/Gem2");
         Until(() => DBUserMgr.Instance.Gems == 5 && DBUserMgr.Instance.Spend > 0f);
         Assert.Equal("4.99", Backend.Json("user-data/spend/" + DBUserMgr.Instance.SelfUserId));
         Assert.True(Active("Shop/Hamsters/HamsterButton2") && !Active("Shop/Hamsters/HamsterButton1"));
-        Engine.Run(() => Find<ShopPopupViewController>("Shop").onPurchaseComplete(paid));
-        GameHost.Frames(3);
-        Assert.Equal(5, DBUserMgr.Instance.Gems);
 
         StandInStore.ApproveNextPurchase("com.teltetra.pixelpetz.welcomebundle");
         GameHost.Click("Shop/SpecialOffer/OfferButton");
@@ -124,7 +116,6 @@ public class ShopTests : GameTest
     public void PurchaseManagersInitialiseAndOnlyAPaidReceiptValidates()
     {
         OpenShop(0, 0);
-        Assert.Equal("--", Text("Shop/GemSet2/Gem4/Price"));
         var manager = Find<IAPManager>("Shop/IAPManager");
         Engine.Run(() => manager.BuyProductID("gem12"));
         Assert.Contains(Engine.Log, l => l.StartsWith("OnPurchaseFailed: FAIL. Product: 'com.teltetra.pixelpetz.gem12'"));

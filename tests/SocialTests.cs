@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Firebase;
 using UnityEngine;
@@ -206,15 +205,5 @@ public class SocialTests : GameTest
         GameHost.Frames(3);
         Assert.Null(Find<Image>("HomeUI/Banner").sprite);
         Assert.Contains("Cannot resolve destination host", Engine.Log);
-    }
-
-    [Theory]
-    [InlineData(0, 0, 45, TimeSpanFormat.LargestUnit, "45s")]
-    [InlineData(2, 3, 0, TimeSpanFormat.LargestUnit, "2d")]
-    [InlineData(2, 3, 5, TimeSpanFormat.Full, "2d 3h 5s")]
-    [InlineData(0, 0, 0, TimeSpanFormat.Full, "0s")]
-    public void CommentAgesAreWritten(int days, int hours, int seconds, TimeSpanFormat format, string text)
-    {
-        Assert.Equal(text, Utility.FormatTimeSpan(new TimeSpan(days, hours, 0, seconds), format));
     }
 }

@@ -2,7 +2,6 @@ using System.Linq;
 using Firebase;
 using UnityEngine;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Xunit;
 
 public class TradeTests : GameTest
