@@ -120,10 +120,14 @@ public class CommentMessageCellView : TableViewCell
             SetShowReplyText();
         }
         // make sure set sender name after get username. Otherwise, it will cause Multithread issue. 
+        Comment shown = CommentCache;
         DBUserMgr.Instance.GetUserProfileWithUserId(CommentCache.UserId, (UserProfile user) =>
         {
-            // The callback can land after the row has been handed a different comment; the profile
-            // and name then belong to the earlier one.
+            // A row handed another comment meanwhile keeps that comment's sender.
+            if (shown != CommentCache)
+            {
+                return;
+            }
             CacheUserProfile = user;
             MessageSender.text = user.Username;
 

@@ -179,10 +179,11 @@ public class CreateAccountViewController : ViewController
         for (int i2 = 0; i2 < selectAvExtra.Length; i2++)
         {
             var idxx = i2;
+            var extraButton = selectAvExtra[idxx];
             Debug.Log("i2 is  " + i2 + ", idxx " + idxx);
             // Reading the sprite at click time means the icon shown on the button when pressed is
             // the one applied.
-            selectAvExtra[idxx].onClick.AddListener(() => changeSelectedIcon(selectAvExtra[idxx].gameObject.transform.Find("Image").gameObject.GetComponent<Image>().sprite));
+            selectAvExtra[idxx].onClick.AddListener(() => changeSelectedIcon(extraButton.gameObject.transform.Find("Image").gameObject.GetComponent<Image>().sprite));
         }
     }
 

@@ -192,7 +192,7 @@ public class PetInfo
     /// <summary>
     /// Claims the next id from counter/petId in a transaction, then runs three independent writes
     /// (pet info, server timestamps, image upload); OnFinishPublish(true) fires only after all
-    /// three succeed, and a failure in any of them is logged without reporting false.
+    /// three succeed, and a failure in any of them is logged and reported as false.
     /// </summary>
     public static void PublicPet(OfflinePet offlinePet, Action<bool> OnFinishPublish)
     {
@@ -281,6 +281,7 @@ public class PetInfo
                            {
                                Debug.LogError(setPetInfo.Exception.InnerExceptions[0].Message);
                            }
+                           OnFinishPublish(false);
                        }
                        else if (setPetInfo.IsCompleted)
                        {
@@ -309,6 +310,7 @@ public class PetInfo
                                {
                                    Debug.LogError(setTimestamp.Exception.InnerExceptions[0].Message);
                                }
+                               OnFinishPublish(false);
                            }
                            else if (setTimestamp.IsCompleted)
                            {
@@ -331,6 +333,7 @@ public class PetInfo
                            {
                                Debug.LogError(uploadPetImage.Exception.InnerExceptions[0].Message);
                            }
+                           OnFinishPublish(false);
                        }
                        else if (uploadPetImage.IsCompleted)
                        {
@@ -408,7 +411,7 @@ public class PetInfo
     {
         DBRef.PetReference.Child("publishedPet/" + this.PetId + "/likeCount").GetValueAsync().ContinueWith(task =>
         {
-            if (task.IsCompleted && task.Result != null && task.Result.Value != null)
+            if (task.IsCompleted && !task.IsFaulted && !task.IsCanceled && task.Result != null && task.Result.Value != null)
             {
                 this.TotalLikeCount = (int)(long)task.Result.Value;
                 OnGetLikeCount(this.TotalLikeCount);
@@ -424,7 +427,7 @@ public class PetInfo
         else
         {
             // The local count is raised at once for the UI, then overwritten with the server value
-            // on success. On failure, IsLiked and Loading stay true and the raised count stays.
+            // on success. On failure, IsLiked, Loading and the count are put back.
             this.Loading = this.IsLiked = true;
             this.TotalLikeCount++;
             DBRef.PetReference.Child("publishedPet/" + this.PetId + "/likeCount").RunTransaction(mutableData =>
@@ -442,7 +445,11 @@ public class PetInfo
                 .ContinueWith(task =>
                 {
                     if (task.IsFaulted || task.IsCanceled)
+                    {
+                        this.Loading = this.IsLiked = false;
+                        this.TotalLikeCount--;
                         return;
+                    }
                     if (task.IsCompleted && task.Result != null && task.Result.Value != null)
                     {
                         DBRef.UserDataReference.Child("likedContent/" + DBUserMgr.Instance.SelfUserId + "/" + PetId).SetValueAsync(true);
@@ -469,8 +476,7 @@ public class PetInfo
         {
             this.Loading = true;
             this.IsLiked = false;
-            // Same optimistic pattern as LikePet; on failure Loading stays true and further likes
-            // and unlikes are ignored.
+            // Same optimistic pattern as LikePet; a failure puts the like and count back.
             this.TotalLikeCount--;
             DBRef.PetReference.Child("publishedPet/" + this.PetId + "/likeCount").RunTransaction(mutableData =>
             {
@@ -489,7 +495,12 @@ public class PetInfo
                 .ContinueWith(task =>
                 {
                     if (task.IsFaulted || task.IsCanceled)
+                    {
+                        this.Loading = false;
+                        this.IsLiked = true;
+                        this.TotalLikeCount++;
                         return;
+                    }
                     if (task.IsCompleted && task.Result != null && task.Result.Value != null)
                     {
                         DBRef.UserDataReference.Child("likedContent/" + DBUserMgr.Instance.SelfUserId + "/" + PetId).SetValueAsync(false);

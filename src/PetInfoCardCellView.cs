@@ -97,10 +97,13 @@ public class PetInfoCardCellView : TableViewCell
             LikeCount.text = "--";
             LikeImage.sprite = LikableIcon;
         } else {
-            // The callback reads PetInfoCache when it runs, which can differ from petInfoCache if
-            // the card has been given another pet in the meantime.
+            // A card given another pet in the meantime is left to that pet.
             DBUserMgr.Instance.GetUserProfileWithUserId(PetInfoCache.Creator, (UserProfile user) =>
             {
+                if (petInfoCache.PetId != PetId)
+                {
+                    return;
+                }
                 CacheUserProfile = user;
                 PetID.text = LocalizationManager.GetTranslation("Petz ID") + "#" + petInfoCache.PetId;
                 PetImage.sprite = petInfoCache.DefaultImage;

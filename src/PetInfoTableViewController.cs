@@ -92,8 +92,8 @@ public class PetInfoTableViewController : TableViewController
         else if (reloadType == ReloadType.ShowRelatedComment && showCommentIdx > -1)
         {
             view.ReloadData();
-            // +1 because we have pet pic at the first cell
-            view.JumpToDataIndex(showCommentIdx + 1,  .5f, 0, true,
+            // The comments start after the pet pic and, when there is one, the description.
+            view.JumpToDataIndex(showCommentIdx + dataOffset,  .5f, 0, true,
                 EnhancedUI.EnhancedScroller.EnhancedScroller.TweenType.easeInOutExpo, .5f, () =>
                 {
                     // Flashes only if the cell captured earlier as the flash target holds the same

@@ -197,8 +197,9 @@ public class StartGameViewController : ViewController
 
             case PanelType.ForgetPW:
                 // ForgetPW reuses the login panel with the password field hidden; it leaves
-                // StartOrLoginPanel and SuccessPanel unchanged.
+                // StartOrLoginPanel unchanged and hides the reset answer.
                 LoginPanel.SetActive(true);
+                SuccessPanel.SetActive(false);
                 LoginButtonText.text = I2.Loc.LocalizationManager.GetTranslation("Reset Password");
 				PlaceHolder1.text = I2.Loc.LocalizationManager.GetTranslation("Email") + "...";
                 Input1.text = String.Empty;
@@ -208,7 +209,7 @@ public class StartGameViewController : ViewController
                 LoginButton.onClick.RemoveAllListeners();
                 LoginButton.onClick.AddListener(OnClickResetPassword);
                 break;
-            // SuccessPanel is turned on here; only Start turns it off.
+            // SuccessPanel is turned on here; Start and ForgetPW turn it off.
             case PanelType.Response:
                 StartOrLoginPanel.SetActive(false);
                 LoginPanel.SetActive(false);

@@ -88,12 +88,12 @@ public class TradeAddPetTableViewController : TableViewController
     {
         if (OnScrollDownToRefreshOlderFeedOneByOne != null && PetIdList != null)
         {
-            // Looks two rows ahead and requests four ids per row: index 3 becomes 5, covering ids
-            // 20 to 23.
+            // Looks two rows ahead and requests three ids per row: index 3 becomes 5, covering ids
+            // 15 to 17.
             refreshIndex += 2;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < 3; i++)
             {
-                var idx = refreshIndex * 4 + i;
+                var idx = refreshIndex * 3 + i;
                 if (idx < PetIdList.Count)
                 {
                     OnScrollDownToRefreshOlderFeedOneByOne.Invoke(PetIdList[idx], PetList, idx);

@@ -178,11 +178,11 @@ public class UserProfileTableViewController : TableViewController
     {
         if (OnScrollDownToRefreshOlderFeedOneByOne != null && PetIdList != null)
         {
-            // Same look-ahead as the trade grid: two rows ahead, four ids per row.
+            // Same look-ahead as the trade grid: two rows ahead, three ids per row.
             refreshIndex += 2;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < 3; i++)
             {
-                var idx = refreshIndex * 4 + i;
+                var idx = refreshIndex * 3 + i;
                 if (idx < PetIdList.Count)
                 {
                     OnScrollDownToRefreshOlderFeedOneByOne.Invoke(PetIdList[idx], PetList, idx);

@@ -36,7 +36,7 @@ public class WWWDl : MonoBehaviour {
             request.downloadHandler = handler;
             yield return request.Send();
 
-            if (request.isNetworkError)
+            if (request.isNetworkError || request.isHttpError)
             {
                 Debug.Log(request.error);
             }

@@ -204,6 +204,36 @@ public class SocialTests : GameTest
         Engine.Run(() => SceneManager.LoadScene("1MyHomeScene3D"));
         GameHost.Frames(3);
         Assert.Null(Find<Image>("HomeUI/Banner").sprite);
-        Assert.Contains("Cannot resolve destination host", Engine.Log);
+        Assert.Contains("HTTP/1.1 404 Not Found", Engine.Log);
+    }
+
+    [Fact]
+    public void ACardOrCommentRowGivenAnotherPetOrCommentIsNotOverwrittenByTheEarlierOwnerArrivingLate()
+    {
+        var (pip, kit) = TwoPlayers();
+        GameHost.Click("HomePage/PetBrowserButton");
+        PetInfoCardCellView card = null;
+        Until(() => (card = Cells(Cards.TrimEnd('/')).Select(c => c.GetComponent<PetInfoCardCellView>()).FirstOrDefault(c => c.PetInfoCache != null && c.PetInfoCache.PetId == 1003)) != null);
+        Assert.Equal("Loading...", card.OwnerText.text);
+        Engine.Run(() => card.SetPet(1001));
+        GameHost.Frames(3);
+        Assert.Equal("Biscuit", card.petName.text);
+        Assert.Equal("Pip", card.OwnerText.text);
+
+        SignInAgain("pip@example.com");
+        Open(eScene.PetInfo3D, new PetInfoScene(PublishedPet(1001)));
+        GameHost.Type("PetInfo3D/CommentInput", "Mine");
+        GameHost.Click("PetInfo3D/SendButton");
+        Until(() => Active("PetInfo3D/Scroller/Content/Comment(Clone)/Message"));
+        var row = Find<CommentMessageCellView>("PetInfo3D/Scroller/Content/Comment(Clone)");
+        var own = row.CommentCache;
+        Engine.Run(() =>
+        {
+            row.SetComment(new Comment { UserId = kit, Message = "Hi" });
+            row.SetComment(own);
+        });
+        GameHost.Frames(3);
+        Assert.Equal("Pip", row.MessageSender.text);
+        Assert.Empty(Engine.Errors);
     }
 }

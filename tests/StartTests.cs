@@ -117,6 +117,7 @@ public class StartTests : GameTest
         Assert.False(Active(Login + "Input1"));
         GameHost.Wait(0.2f);
         Assert.True(Active(Login + "Input1"));
+        Assert.False(Active("StartGame/SuccessPanel"));
         Assert.Equal("Reset Password", Find<Text>(Login + "LoginButton/Text").text);
         GameHost.Type(Login + "Input1", "pip@example.com");
         GameHost.Click(Login + "LoginButton");

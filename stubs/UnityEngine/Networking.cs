@@ -1,5 +1,6 @@
 // Stand-in for the engine's web requests (UnityWebRequest, DownloadHandlerTexture, WWW): a download URL of the
-// storage replacement answers with the stored file's bytes; any other URL fails with a network error.
+// storage replacement answers with the stored file's bytes, or HTTP 404 where no file is stored; any other URL fails
+// with a network error.
 using System;
 using System.Net;
 
@@ -31,6 +32,7 @@ namespace UnityEngine.Networking
         public string url { get; private set; }
         public DownloadHandler downloadHandler { get; set; }
         public bool isNetworkError { get; private set; }
+        public bool isHttpError { get; private set; }
         public bool isDone { get; private set; }
         public string error { get; private set; }
 
@@ -39,7 +41,12 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var bytes = Firebase.Backend.Download(url);
-            if (bytes == null)
+            if (bytes == null && Firebase.Backend.StoragePathOf(url) != null)
+            {
+                isHttpError = true;
+                error = "HTTP/1.1 404 Not Found";
+            }
+            else if (bytes == null)
             {
                 isNetworkError = true;
                 error = "Cannot resolve destination host";
