@@ -11,6 +11,7 @@ public class BallAI : MonoBehaviour
     bool didRelease;
     bool isFalling;
     bool didCollide;
+    Coroutine speedChain;
 
     AudioClip sfxPickup;
     AudioClip sfxDropland;
@@ -66,7 +67,7 @@ public class BallAI : MonoBehaviour
         gameObject.GetComponent<Animator>().speed = speed;
         if (didCollide == true && !Mathf.Approximately(gameObject.GetComponent<Animator>().speed, 0))
         {
-            StartCoroutine(removeAnimSpeed(speed, 0.1f));
+            speedChain = StartCoroutine(removeAnimSpeed(speed, 0.1f));
         }
         else
         {
@@ -114,8 +115,10 @@ public class BallAI : MonoBehaviour
             //play animation
             gameObject.GetComponent<Animator>().CrossFade("ballroll", 0.1f);
         }
-        // A minusSpeed of -0.1 raises the speed, but the clamp keeps it at most 1.
-        StartCoroutine(removeAnimSpeed(gameObject.GetComponent<Animator>().speed, -0.1f));
+        // A minusSpeed of -0.1 raises the speed, but the clamp keeps it at most 1. A new bounce
+        // replaces the running chain.
+        StopCoroutine(speedChain);
+        speedChain = StartCoroutine(removeAnimSpeed(gameObject.GetComponent<Animator>().speed, -0.1f));
     }
 
     IEnumerator finishPlayingSFX(float time2wait)

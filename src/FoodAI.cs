@@ -54,7 +54,7 @@ public class FoodAI : MonoBehaviour
     {
         didPickUp = false;
         // The sprite name must end in a number after "toy_food_", or Parse throws.
-        foodNum = int.Parse(foodState.sprite.name.Replace("toy_food_", string.Empty));
+        foodNum = int.Parse(foodState.sprite.name.Replace("toy_food_", string.Empty)) % 4;
     }
 
     IEnumerator resetFood(float time2wait)
@@ -80,11 +80,11 @@ public class FoodAI : MonoBehaviour
 
     public void minusFood()
     {
-        foodNum = int.Parse(foodState.sprite.name.Replace("toy_food_", string.Empty));
+        foodNum = int.Parse(foodState.sprite.name.Replace("toy_food_", string.Empty)) % 4;
         // Each call eats one step, and it stops at 3.
         if (foodNum < 3)
         {
-            foodState.sprite = foodSprites[foodNum + 1];
+            foodState.sprite = foodSprites[++foodNum];
         }
     }
 }

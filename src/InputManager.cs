@@ -264,10 +264,12 @@ public class InputManager : MonoBehaviour {
 
     IEnumerator updateLastMousePos(float time2wait){
     	yield return new WaitForSeconds(time2wait);
-    	// Sampling stops on its own once holding ends.
+    	// Sampling stops on its own once holding ends, and marks that none runs.
     	if(isHolding){
     		lastMousePosition = Input.mousePosition;
     		StartCoroutine(updateLastMousePos(0.06f));
+    	} else {
+    		lastMousePosition = Vector3.zero;
     	}
     }
 }

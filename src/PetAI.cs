@@ -847,6 +847,8 @@ public class PetAI : MonoBehaviour
             }
             else
             {
+                // The bowl this pet took is let go.
+                pickToy.tag = "Toyz";
                 StartCoroutine(doneAction(0.5f));
             }
         }
@@ -1254,17 +1256,17 @@ public class PetAI : MonoBehaviour
             // -1.5, y 0. The right eye is placed 3 to the right of the left eye.
             if (newEyeL.x > -1.5)
             {
-                newEyeL.x -= 0.1f*dir;
+                newEyeL.x -= 0.1f;
             }
             else if (newEyeL.x < -1.5f)
             {
-                newEyeL.x += 0.1f*dir;
+                newEyeL.x += 0.1f;
             }
             if (newEyeL.y > 0)
             {
                 newEyeL.y -= 0.1f;
             }
-            else if (newEyeL.x < 0)
+            else if (newEyeL.y < 0)
             {
                 newEyeL.y += 0.1f;
             }
@@ -1523,6 +1525,10 @@ public class PetAI : MonoBehaviour
                 }
                 StartCoroutine(goToPos(playerLookWaitTime));
             }
+            else
+            {
+                StartCoroutine(doneAction(0.5f));
+            }
         }
     }
 
@@ -1645,6 +1651,7 @@ public class PetAI : MonoBehaviour
         StopAllCoroutines();
         blinked = false;
         wagging = false;
+        isLosingWeight = false;
         anim.SetLayerWeight(1, 0);
         anim.CrossFade("fightforitem", 0.15f);
         if (canPlaySFX)
@@ -2059,11 +2066,12 @@ public class PetAI : MonoBehaviour
     /// </summary>
     System.Collections.IEnumerator wait4clip(System.Action callback)
     {
-        // The clip info is read once, before the wait.
+        // The clip info is read again each frame until there is a clip.
         animClip = anim.GetCurrentAnimatorClipInfo(0);
         while (animClip == null || animClip.Length == 0 || animClip[0].clip == null || animClip[0].clip.name == null)
         {
             yield return null;
+            animClip = anim.GetCurrentAnimatorClipInfo(0);
         }
 
         callback();
@@ -2292,6 +2300,8 @@ public class PetAI : MonoBehaviour
         yield return new WaitForSeconds(time2Wait);
         StopAllCoroutines();
         isLosingWeight = false;
+        blinked = false;
+        wagging = false;
         anim.CrossFade("finishroll", 0.1f);
         var doActionWait = Random.Range(1.4f, 4.3f);
         StartCoroutine(doneAction(doActionWait));

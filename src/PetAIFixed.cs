@@ -17,6 +17,7 @@ public class PetAIFixed : MonoBehaviour
     bool isSitting;
 
     int rollingState;
+    Coroutine rollFinish;
 
     bool startTap;
     int clickCount;
@@ -91,13 +92,17 @@ public class PetAIFixed : MonoBehaviour
                 // About 40% cut the bark short and free the dog after 0.1 s; of the rest, 80% (48%
                 // overall) flinch with "shock"; the other 12% just bark.
                 if(Random.value <= 0.4f) {
-                    // StopAllCoroutines also cancels pending blink, wag and stopSniff, so blinked
-                    // and wagging can stay true and stop those loops until petting resets them.
+                    // StopAllCoroutines also cancels pending blink, wag and stopSniff, so the blink
+                    // and wag flags are cleared to restart them.
                     StopAllCoroutines();
+                    blinked = false;
+                    wagging = false;
                     StartCoroutine(doneAction(0.1f));
 
                 } else if(Random.value <= 0.8f) {
                     StopAllCoroutines();
+                    blinked = false;
+                    wagging = false;
                     doAction("shock");
                 }
             }
@@ -194,10 +199,12 @@ public class PetAIFixed : MonoBehaviour
 
     public void doPet()
     {
-        // Petting while rolling only cuts the roll short; finishRoll then frees the dog through
-        // doneAction, and the pet itself is not started.
+        // Petting while rolling only cuts the roll short in place of the scheduled finish;
+        // finishRoll then frees the dog through doneAction, and the pet itself is not started.
         if(rollingState == 2) {
             //abort rolling
+            StopCoroutine(rollFinish);
+            rollingState = 1;
             StartCoroutine(finishRoll(0.1f));
         } else {
             if (canAct) {
@@ -301,7 +308,7 @@ public class PetAIFixed : MonoBehaviour
             rollingState = 2;
 
             float next = Random.Range(2f, 6.3f);
-            StartCoroutine(finishRoll(next));
+            rollFinish = StartCoroutine(finishRoll(next));
             
         } else if (action == "jump") {
             anim.CrossFade("smalljump", 0.15f);

@@ -19,6 +19,7 @@ public class PetMirrorAIFixed : MonoBehaviour
     bool isSitting;
 
     int rollingState;
+    Coroutine rollFinish;
 
     bool startTap;
     int clickCount;
@@ -76,13 +77,17 @@ public class PetMirrorAIFixed : MonoBehaviour
                 clickCount = 0;
                 bark();
                 if(Random.value <= 0.4f) {
-                    // Also cancels blink and wag timers, which stay stopped until petting clears
-                    // their flags.
+                    // Also cancels blink and wag timers, so their flags are cleared to restart
+                    // them.
                     StopAllCoroutines();
+                    blinked = false;
+                    wagging = false;
                     StartCoroutine(doneAction(0.1f));
 
                 } else if(Random.value <= 0.8f) {
                     StopAllCoroutines();
+                    blinked = false;
+                    wagging = false;
                     doAction("shock");
                 }
             }
@@ -178,9 +183,11 @@ public class PetMirrorAIFixed : MonoBehaviour
 
     public void doPet()
     {
-        // Petting during a roll only ends the roll early.
+        // Petting during a roll only ends the roll early, in place of the scheduled finish.
         if(rollingState == 2) {
             //abort rolling
+            StopCoroutine(rollFinish);
+            rollingState = 1;
             StartCoroutine(finishRoll(0.1f));
         } else {
             if (canAct) {
@@ -271,7 +278,7 @@ public class PetMirrorAIFixed : MonoBehaviour
             rollingState = 2;
 
             float next = Random.Range(2f, 6.3f);
-            StartCoroutine(finishRoll(next));
+            rollFinish = StartCoroutine(finishRoll(next));
         } else if (action == "jump") {
             anim.CrossFade("smalljump", 0.15f);
             animCopy.CrossFade("smalljump", 0.15f);

@@ -42,13 +42,17 @@ public class ReorderableListExtend : MonoBehaviour
     {
         yield return new WaitForSeconds(time);
         int childs = ListContentHolder.transform.childCount;
+        if (childs > 0 && ListContentHolder.transform.GetChild(childs - 1).name == "Fake")
+        {
+            childs--;
+        }
         int storedChilds = OtherListHolder.transform.childCount;
         int totalSlots = DBUserMgr.Instance.PetSlots;
         if (totalSlots < 6)
         {
             totalSlots = 6;
         }
-        // The active count includes every child of the holder, so any "Fake" entry is counted too.
+        // A trailing "Fake" entry is not a pet and is not counted.
         activePetzCount.text = "ACTIVE PETZ " + childs + "/3";
         if (storedChilds > totalSlots)
         {

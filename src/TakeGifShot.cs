@@ -32,7 +32,6 @@ public class TakeGifShot : MonoBehaviour {
 
     /// <summary>
     /// Polls every second until a username exists, and tags use an empty owner meanwhile.
-    /// StopAllCoroutines ends every coroutine on this component, not only this poll.
     /// </summary>
     IEnumerator setUsername(float time2wait)
     {
@@ -42,7 +41,7 @@ public class TakeGifShot : MonoBehaviour {
         if (DBUserMgr.Instance != null && DBUserMgr.Instance.SelfUserProfile!=null && DBUserMgr.Instance.SelfUserProfile.Username != null)
         {
             ownerName = "owner_" + DBUserMgr.Instance.SelfUserProfile.Username;
-            StopAllCoroutines();
+            yield break;
         }
         else
         {
@@ -201,7 +200,7 @@ public class TakeGifShot : MonoBehaviour {
 
             gifMgr.SetRecordSettings(false, 150, 150, recordLength, 12, 0, 1);
 
-            // Shrinks the viewport to 300x300 starting at screen centre for recording. takePng
+            // Shrinks the viewport to 300x300 starting at screen centre for recording. stopRecord
             // sets it back to full screen.
             mCamera.pixelRect = new Rect(Screen.width / 2, Screen.height / 2, 300, 300);
 
@@ -233,6 +232,7 @@ public class TakeGifShot : MonoBehaviour {
     {
 
         yield return new WaitForSeconds(time2wait);
+        mCamera.pixelRect = new Rect(0, 0, Screen.width, Screen.height);
 
         // Hides the icon so the button shows save progress as a percentage, e.g. 0.456 gives
         // "46%".

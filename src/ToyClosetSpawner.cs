@@ -11,6 +11,7 @@ public class ToyClosetSpawner : MonoBehaviour
     public InputManager inputManager;
 
     bool canPlaySFX;
+    bool released;
 
     AudioClip sfxSpawn;
     AudioClip sfxDestroy;
@@ -94,8 +95,9 @@ public class ToyClosetSpawner : MonoBehaviour
     void OnTriggerStay(Collider other)
     {
         Debug.Log("ontriggerstaaaay");
-        // Drop zone: a toy tagged "Toyz" released inside this trigger is destroyed.
-        if(other.tag == "Toyz" && Input.GetMouseButtonUp(0)) {
+        // Drop zone: a toy tagged "Toyz" released inside this trigger is destroyed. A release in a
+        // frame with no physics step is kept by Update for the next step.
+        if(other.tag == "Toyz" && (Input.GetMouseButtonUp(0) || released)) {
             Debug.Log("destroy " + other.name);
             Destroy(other.gameObject);
             if(canPlaySFX) {
@@ -108,5 +110,6 @@ public class ToyClosetSpawner : MonoBehaviour
     }
     void Update()
     {   
+        released = Input.GetMouseButtonUp(0);
     }
 }

@@ -59,7 +59,7 @@ public class WaterAI : MonoBehaviour
         didPickUp = false;
         // The level is read back from the sprite name, so sprites must be named "toy_water_" plus
         // a number, or int.Parse throws.
-        foodNum = int.Parse(foodState.sprite.name.Replace("toy_water_", string.Empty));
+        foodNum = int.Parse(foodState.sprite.name.Replace("toy_water_", string.Empty)) % 4;
     }
 
     private IEnumerator resetFood(float time2wait)
@@ -93,10 +93,10 @@ public class WaterAI : MonoBehaviour
     /// </summary>
     public void minusFood()
     {
-        foodNum = int.Parse(foodState.sprite.name.Replace("toy_water_", string.Empty));
+        foodNum = int.Parse(foodState.sprite.name.Replace("toy_water_", string.Empty)) % 4;
         if (foodNum < 3)
         {
-            foodState.sprite = foodSprites[foodNum + 1];
+            foodState.sprite = foodSprites[++foodNum];
         }
     }
 

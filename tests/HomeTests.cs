@@ -98,6 +98,50 @@ public class HomeTests : GameTest
         GameHost.Tap("Room/Floor", "540 500");
         GameHost.Tap("Room/Floor", "540 500");
         Assert.True(Field<bool>(Ai("Biscuit"), "userDoubleClicked"));
+
+        // A pet held still before its release is not thrown, however long ago the press began.
+        GameHost.Wait(3f);
+        Find<Rigidbody>("Room/Biscuit").Forces.Clear();
+        GameHost.Down("Room/Biscuit");
+        GameHost.Wait(0.1f);
+        GameHost.Drag("Room/Biscuit", "700 1000");
+        GameHost.Drag("Room/Floor", "700 900");
+        GameHost.Wait(0.2f);
+        GameHost.Up("Room/Floor", "700 900");
+        Assert.Equal(Vector3.zero, Find<Rigidbody>("Room/Biscuit").Forces.Single());
+
+        // A call whose second tap lands where nothing is hit still leaves the pet free to act.
+        GameHost.Touch("Room/Biscuit", "Room/Floor");
+        GameHost.Wait(3f);
+        GameHost.Tap("Room/Floor", "540 500");
+        GameHost.Tap("Room", "540 900");
+        var played = Find<Animator>("Room/Biscuit/Sprite").Played.Count;
+        GameHost.Wait(20f);
+        Assert.True(Find<Animator>("Room/Biscuit/Sprite").Played.Count > played);
+    }
+
+    [Fact]
+    public void ABowlKeepsItsLevelThroughDrinksLandingsAndADropDuringItsLandingFrame()
+    {
+        HomeWithPets();
+        var bowl = GameHost.Find("Room/WaterCube").GetComponentInChildren<SpriteRenderer>();
+        Engine.Run(() => GameHost.Find("Room/WaterCube").GetComponent<WaterAI>().minusFood());
+        GameHost.Touch("Room/WaterCube", "Room/Floor");
+        GameHost.Wait(0.3f);
+        Assert.Equal("toy_water_1", bowl.sprite.name);
+        GameHost.Part("Room/WaterCube", "Room/Floor");
+        GameHost.Down("Room/WaterCube");
+        GameHost.Drag("Room/Floor", "500 700");
+        GameHost.Up("Room/Floor", "500 700");
+        GameHost.Touch("Room/WaterCube", "Room/Floor");
+        GameHost.Part("Room/WaterCube", "Room/Floor");
+        GameHost.Down("Room/WaterCube");
+        GameHost.Drag("Room/Floor", "500 690");
+        GameHost.Up("Room/Floor", "500 690");
+        GameHost.Touch("Room/WaterCube", "Room/Floor");
+        GameHost.Wait(0.3f);
+        Assert.Equal("toy_water_1", bowl.sprite.name);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -213,6 +257,7 @@ public class HomeTests : GameTest
         Assert.False(Find<Button>("HomeUI/Gif/SaveGifButton").interactable);
         GameHost.Wait(2.8f);
         Assert.Equal("ProGif/recording_1.gif", ProGifManager.Saved.Keys.Single());
+        Assert.Equal(new Rect(0, 0, Screen.width, Screen.height), Find<Camera>("GifCamera").pixelRect);
         Assert.Equal(1f, GameHost.Find("HomeUI/Gif/resultPopup").transform.localScale.y);
         GameHost.Click("HomeUI/Gif/resultPopup/ShareButton");
         Assert.Equal("https://gifs.example/recording_1.gif", Find<Text>("HomeUI/Gif/resultPopup/DirectCodeArea/Text").text);
@@ -223,6 +268,17 @@ public class HomeTests : GameTest
         GameHost.Click("HomeUI/Gif/resultPopup/SaveButton");
         GameHost.Frames(2);
         Assert.StartsWith("Gallery/TalroTix/recording_1", MobileMedia.SavedPaths.Single());
+    }
+
+    [Fact]
+    public void AGifRecordedWhileSigningInStopsAndIsSaved()
+    {
+        Boot();
+        GameHost.Click("HomeUI/Gif/SaveGifButton");
+        CreateAccount("pip@example.com", "secret1", "Pip");
+        GameHost.Wait(2.5f);
+        Assert.Equal("ProGif/recording_1.gif", ProGifManager.Saved.Keys.Single());
+        Assert.True(Find<Button>("HomeUI/Gif/SaveGifButton").interactable);
     }
 
     [Fact]
@@ -243,6 +299,15 @@ public class HomeTests : GameTest
         GameHost.Wait(0.4f);
         GameHost.Up();
         Assert.Contains("displayhearts", animator.Played);
+
+        // A hold during a roll ends it once: no second finish plays after the dog has stood up.
+        Until(() => Field<int>(Find<PetAIFixed>("StartGame/Dog2D/Dog"), "rollingState") == 2, 120f);
+        GameHost.Down(Dog + "body");
+        GameHost.Wait(0.4f);
+        GameHost.Up();
+        GameHost.Wait(8f);
+        var rolls = animator.Played.Where(s => s == "startroll" || s == "finishroll").ToList();
+        for (int i = 1; i < rolls.Count; i++) Assert.False(rolls[i] == "finishroll" && rolls[i - 1] == "finishroll");
         Assert.Empty(Engine.Errors);
     }
 

@@ -161,6 +161,7 @@ namespace UnityEngine
             var method = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
             return StartCoroutine((IEnumerator)method.Invoke(this, null));
         }
+        public void StopCoroutine(Coroutine routine) { if (routine != null) Engine.StopCoroutines(this, routine); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
     }
 
