@@ -11,6 +11,7 @@ public class EditPetAllViewController : ViewController
 	public GameObject LandscapeHolder;
 	bool isLandscape;
 	bool isPublishingPet;
+	Coroutine autoSave;
 
 	[Header("Main Tools")]
 	public Button ButtonShowBody;
@@ -308,7 +309,7 @@ public class EditPetAllViewController : ViewController
 
     /// <summary>
     /// Fetches again every 0.1 s until UnlockedBodyAsString is not null. There is no cap on
-    /// retries, and any PetIsUpdated call in between stops the polling.
+    /// retries.
     /// </summary>
     IEnumerator checkIfOwned(int petId)
     {
@@ -386,7 +387,7 @@ public class EditPetAllViewController : ViewController
             PetDesc.gameObject.SetActive(false);
             DescText.SetActive(false);
             // The upload happens in OnRewindCreateAccount once an account is made, and body parts
-            // are not counted down on that path.
+            // are counted down there.
             LoadPopUpScene(eScene.CreateAccount_PopUp, new System.Action<bool>(OnRewindCreateAccount));
         } 
         else {//Otherwise, upload the pet to the database
@@ -472,6 +473,7 @@ public class EditPetAllViewController : ViewController
             ButtonBack.interactable = false;
             PetDesc.gameObject.SetActive(false);
             DescText.SetActive(false);
+            minusBodyPart();
             PetInfo.PublicPet(ThePet, OnFinishPublicPet);//pet published!
         }
         else if (!isSuccessAccount) {
@@ -747,12 +749,11 @@ public class EditPetAllViewController : ViewController
 
     /// <summary>
     /// Every edit restarts the 5-second wait, so a save happens only after 5 seconds without
-    /// changes. StopAllCoroutines also stops every other coroutine on this object, including a
-    /// setPetPixels or checkIfOwned still waiting.
+    /// changes. Only the waiting save is stopped.
     /// </summary>
     public void PetIsUpdated() {
-        this.StopAllCoroutines();
-        this.StartCoroutine(WaitForAutoSave(5f));
+        this.StopCoroutine(autoSave);
+        autoSave = this.StartCoroutine(WaitForAutoSave(5f));
     }
 
     IEnumerator WaitForAutoSave(float time) {

@@ -497,6 +497,7 @@ public class EditPetBaseViewController : MonoBehaviour
         lastTailNum = tailid;
         lastMouthNum = mouthid;
         //change random size and anchor
+        ChangeAreaLayer(0);
         SizeSlider.value = UnityEngine.Random.Range(0.85f,1.15f);
         WidthSlider.value = UnityEngine.Random.Range(0.85f,1.15f);
         HeightSlider.value = UnityEngine.Random.Range(0.85f,1.15f);
@@ -535,6 +536,7 @@ public class EditPetBaseViewController : MonoBehaviour
     /// </summary>
     void miniRandom()
     {
+        ChangeAreaLayer(0);
         SizeSlider.value = UnityEngine.Random.Range(0.85f,1.15f);
         WidthSlider.value = UnityEngine.Random.Range(0.85f,1.15f);
         HeightSlider.value = UnityEngine.Random.Range(0.85f,1.15f);
@@ -578,6 +580,7 @@ public class EditPetBaseViewController : MonoBehaviour
         toolHelper.changeBodyPart("Tail", 0);
         toolHelper.changeBodyPart("Mouth", 0);
         toolHelper.changeBodyPart("Legs", 0);
+        lastHeadNum = lastEarNum = lastEyesNum = lastBodyNum = lastTailNum = lastMouthNum = 0;
     }
     /// <summary>
     /// Only anchorMin is reset, to the centre (0.5, 0.5), because the sliders only change

@@ -53,9 +53,7 @@ public class PublishScreenController : MonoBehaviour
             petGenderM.SetActive(true);
         }
         PetDesc.text = petDesc.text;
-        // Only the field reference is replaced, so the image already shown on screen does not
-        // change.
-        PetImage = refImg;
+        PetImage.sprite = refImg.sprite;
     }
 
     private void takeNewPic()

@@ -267,6 +267,15 @@ public class EditorTests : GameTest
     public void PublishSignedOutMakesTheAccountFirstThenStoresThePetAndGoesHome()
     {
         OpenEditor();
+        GameHost.Click(Main + "ButtonNext");
+        GameHost.Click(Main + "ButtonNext");
+        GameHost.Wait(0.2f);
+        var picture = Find<Image>("Editor/PublishScene/Screenshot").sprite;
+        GameHost.Click("Editor/ButtonBack");
+        GameHost.Click(Main + "ButtonNext");
+        Assert.Same(picture, Find<Image>("Editor/PublishScene/PetImage").sprite);
+        GameHost.Click("Editor/ButtonBack");
+        GameHost.Click("Editor/ButtonBack");
         Publish();
         Until(() => SceneLoaded("CreateAccount_PopUp"));
         GameHost.Frames(1);
@@ -285,6 +294,7 @@ public class EditorTests : GameTest
         Assert.NotNull(Backend.Json("pet/petAvailability/1001"));
         Assert.Equal("0", Backend.Json("user-data/petCollection/" + uid + "/petIdList/1001"));
         Assert.True(Backend.Files.ContainsKey("PetSprite/1001.png"));
+        Assert.Contains("\"unlockedBody\":\"001001000;001002000;001003000;001004000;001005000;001006000\"", Backend.Json("pet/publishedPet/1001"));
         Assert.False(PlayerPrefs.HasKey("OfflinePetDraft"));
         Assert.Empty(Engine.Errors);
     }
