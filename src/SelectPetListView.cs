@@ -42,6 +42,10 @@ public class SelectPetListView : MonoBehaviour
         for (int a = 0; a < petIdList.Count; a++) {
             // The GameObject is created at once, but its pet is filled in by the callback later.
             GameObject go = Instantiate(PetViewPrefab, Vector3.zero, Quaternion.identity, Transform2SpawnPet);
+            // The shared selection count is cleared with the first view, before any pet fills in.
+            if(a == 0) {
+                go.GetComponent<SelectPetView>().resetTotalSelected();
+            }
             DBPetMgr.Instance.GetOnePet(petIdList[a], (PetInfo pet) => {
                 // Pets already in the trade list show as selected, matched by PetId.
                 bool isSelected = petDataList.Exists((PetInfo each) => {
@@ -49,10 +53,6 @@ public class SelectPetListView : MonoBehaviour
                 });
                 
                 var comp = go.GetComponent<SelectPetView>();
-                // The shared selection count is cleared when the callback for index 0 runs.
-                if(a == 0) {
-                    comp.resetTotalSelected();
-                }
                 CacheAllView.Add(comp);
                 comp.SetPet(pet, isSelected);
                 comp.SetMode(SelectPetView.SelectMode.Multiple);

@@ -79,14 +79,14 @@ public class Trade
                             thisSubTrade.MasterTrade = thisTrade;
                             thisSubTrade.MasterTradeID = thisTrade.Id;
 
-                            // Completes only when this step's pet lists match their id lists and
-                            // all steps are present. Each step's last pet load runs this check, so
-                            // SubTradeKeyList can be filled and the callback fired more than once.
+                            // Completes once all steps are present and every step's pet lists match
+                            // their id lists; SubTradeKeyList is filled and the callback fired once.
                             Action checkIsLoadFinish = () =>
                             {
-                                if (thisSubTrade.ContentReceiver.PetIdList.Count == thisSubTrade.ContentReceiver.PetList.Count
-                                && thisSubTrade.ContentSender.PetIdList.Count == thisSubTrade.ContentSender.PetList.Count
-                                && thisTrade.SubTradeKey.Count == thisTrade.SubTradeList.Count)
+                                if (thisTrade.SubTradeList.All(each => each.ContentReceiver.PetIdList.Count == each.ContentReceiver.PetList.Count
+                                && each.ContentSender.PetIdList.Count == each.ContentSender.PetList.Count)
+                                && thisTrade.SubTradeKey.Count == thisTrade.SubTradeList.Count
+                                && thisTrade.SubTradeKeyList.Count == 0)
                                 {
                                     thisTrade.SubTradeList.Sort((x, y) => x.TimestampCreated.CompareTo(y.TimestampCreated));
                                     thisTrade.SubTradeList.ForEach(each =>
@@ -108,11 +108,12 @@ public class Trade
                                     }, false);
                                 }
                             };
-                            // Added before pets load so the count check can see it; a step with no
-                            // pets on either side never triggers the check.
+                            // Added before pets load so the count check can see it; the check runs
+                            // here too for a step with no pets on either side.
                             thisTrade.SubTradeList.Add(thisSubTrade);
                             LoadPetWithId2PetInfo(thisSubTrade.ContentSender.PetIdList, thisSubTrade.ContentSender.PetList);
                             LoadPetWithId2PetInfo(thisSubTrade.ContentReceiver.PetIdList, thisSubTrade.ContentReceiver.PetList);
+                            checkIsLoadFinish();
                         }
                     });
                 }

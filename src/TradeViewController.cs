@@ -80,7 +80,7 @@ public class TradeViewController : ViewController, IClickTrade
             Show();
             return;
         }
-        // LoadTrade can answer again as more of the steps' pets come in; its last answer is whole.
+        // LoadTrade answers once every step and its pets are loaded.
         Trade.LoadTrade(scene.TradeId, loaded =>
         {
             if (loaded == null)

@@ -204,6 +204,11 @@ public class TradeTests : GameTest
         Assert.Equal(2, Backend.Json("trade/master/" + tradeId + "/record").Count(c => c == ':'));
 
         SignInAgain("pip@example.com");
+        var answers = new System.Collections.Generic.List<Trade>();
+        Engine.Run(() => Trade.LoadTrade(tradeId, answers.Add));
+        GameHost.Wait(1f);
+        Assert.Equal(2, Assert.Single(answers).SubTradeKeyList.Distinct().Count());
+        Assert.Equal(5, answers[0].SubTradeList.Sum(step => step.ContentSender.PetList.Count + step.ContentReceiver.PetList.Count));
         Review(tradeId);
         Assert.Equal(new[] { "Biscuit", "Mochi" }, Names("MyPets"));
         Assert.True(Active("Trade/AcceptButton"));
