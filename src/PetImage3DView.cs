@@ -109,10 +109,10 @@ public class PetImage3DView : MonoBehaviour{
         string collarz = clothes[3];
         string armor = clothes[4];
         string weapon = clothes[5];
-        if (hat != null && hat != string.Empty)
+        if (collarz != null && collarz != string.Empty)
         {
-            Debug.Log("collarz saved " + hat);
-            dressPet("collarz", hat, pet2dress);
+            Debug.Log("collarz saved " + collarz);
+            dressPet("collarz", collarz, pet2dress);
         }
     }
 
