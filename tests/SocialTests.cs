@@ -210,7 +210,7 @@ public class SocialTests : GameTest
     [Fact]
     public void ACardOrCommentRowGivenAnotherPetOrCommentIsNotOverwrittenByTheEarlierOwnerArrivingLate()
     {
-        var (pip, kit) = TwoPlayers();
+        var (_, kit) = TwoPlayers();
         GameHost.Click("HomePage/PetBrowserButton");
         PetInfoCardCellView card = null;
         Until(() => (card = Cells(Cards.TrimEnd('/')).Select(c => c.GetComponent<PetInfoCardCellView>()).FirstOrDefault(c => c.PetInfoCache != null && c.PetInfoCache.PetId == 1003)) != null);
