@@ -272,8 +272,8 @@ public class NotificationTableViewController : TableViewController
                 logList = EndedTradeNotification;
             }
 
-            var AFP = logList[idx];
-            notificationCell.SetNotificaion(AFP);
+            var notification = logList[idx];
+            notificationCell.SetNotificaion(notification);
             // The last item in a section hides its inner line, because the next row is a header or
             // the end of the list.
             if (idx == logList.Count - 1)
@@ -293,17 +293,17 @@ public class NotificationTableViewController : TableViewController
         else if (cellView is NotificationItemView)
         {
             var notificationCell = (NotificationItemView) cellView;
-            Notification AFP = null;
+            Notification notification = null;
             if (unseenSeparatorIdx == 0 && dataIndex - 1 < UnseenNotification.Count)
             {
-                AFP = UnseenNotification[dataIndex - 1];
+                notification = UnseenNotification[dataIndex - 1];
             }
             else if (seenSeparatorIdx > -1 && dataIndex - seenSeparatorIdx - 1 < SeenNotification.Count)
             {
-                AFP = SeenNotification[dataIndex - seenSeparatorIdx - 1];
+                notification = SeenNotification[dataIndex - seenSeparatorIdx - 1];
             }
 
-            notificationCell.SetNotificaion(AFP);
+            notificationCell.SetNotificaion(notification);
             // Only the row just before the SEEN header hides its inner line; the last seen row
             // keeps it.
             if (seenSeparatorIdx - 1 == dataIndex)

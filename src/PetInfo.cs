@@ -118,7 +118,7 @@ public class PetInfo
 	}
 
     private static SpriteData _spriteList = null;
-    private static readonly Vector2 vector205 = new Vector2(0.5f, 0.5f);
+    private static readonly Vector2 centerPivot = new Vector2(0.5f, 0.5f);
     /// <summary>
     /// Get the default image render.
     /// </summary>
@@ -150,7 +150,7 @@ public class PetInfo
     /// </summary>
     public static void LoadAndCopyPet()
     {
-        int idddddd = 1;
+        int nextPetId = 1;
         Action<int> LoadEach = null;
         LoadEach = (int petID) =>
         {
@@ -179,14 +179,14 @@ public class PetInfo
                         }
                         else if (uploadPetImage.IsCompleted)
                         {
-                            idddddd++;
-                            LoadEach(idddddd);
+                            nextPetId++;
+                            LoadEach(nextPetId);
                         }
                     });
                 }
             });
         };
-        LoadEach(idddddd);
+        LoadEach(nextPetId);
         
     }
     /// <summary>
@@ -378,7 +378,7 @@ public class PetInfo
         {
             // Every rect from the sprite sheet becomes a sprite, pivot at centre, 99.5 pixels per
             // unit. If the texture is not cached yet, these are cut from the black placeholder.
-            Sprite newSpriteRender = Sprite.Create(Texture2Draw, pair.Value, vector205, 99.5f, 0, SpriteMeshType.FullRect);
+            Sprite newSpriteRender = Sprite.Create(Texture2Draw, pair.Value, centerPivot, 99.5f, 0, SpriteMeshType.FullRect);
             newSpriteRender.name = pair.Key;
             Sprite2Render.Add(newSpriteRender.name, newSpriteRender);
         }
@@ -398,12 +398,12 @@ public class PetInfo
             Sprite2Render.Remove("default");
         }
         //Still preview
-        Sprite newSpriteRender = Sprite.Create(Texture2Draw, SpriteList.AllRect["stillpreview"], vector205, 99.5f, 0, SpriteMeshType.FullRect);
+        Sprite newSpriteRender = Sprite.Create(Texture2Draw, SpriteList.AllRect["stillpreview"], centerPivot, 99.5f, 0, SpriteMeshType.FullRect);
         newSpriteRender.name = "stillpreview";
         Sprite2Render.Add(newSpriteRender.name, newSpriteRender);
 
         //Default
-        Sprite theDefaultSpriteRender = Sprite.Create(Texture2Draw, SpriteList.AllRect["default"], vector205, 99.5f, 0, SpriteMeshType.FullRect);
+        Sprite theDefaultSpriteRender = Sprite.Create(Texture2Draw, SpriteList.AllRect["default"], centerPivot, 99.5f, 0, SpriteMeshType.FullRect);
         theDefaultSpriteRender.name = "default";
         Sprite2Render.Add(theDefaultSpriteRender.name, theDefaultSpriteRender);
     }

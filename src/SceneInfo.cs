@@ -238,7 +238,7 @@ public class PetCollectionScene : SceneInfo
     {
         SceneToLoad = eScene.PetList;
         User = _userProfile;
-        PetBox = _petCollection;
+        PetCollection = _petCollection;
     }
 
     #region Properties
@@ -248,7 +248,7 @@ public class PetCollectionScene : SceneInfo
         get; private set;
     }
 
-    public UserPetCollection PetBox
+    public UserPetCollection PetCollection
     {
         get; private set;
     }

@@ -15,9 +15,9 @@ public class SpecialTaskViewController : ViewController
 {
     public void Set()
     {
-        var uscObjects = FindObjectOfType<SpecialTaskViewController>();
+        var firstInstance = FindObjectOfType<SpecialTaskViewController>();
         // Only the instance found first keeps running; any other copy returns before registering.
-        if (uscObjects.gameObject != this.gameObject)
+        if (firstInstance.gameObject != this.gameObject)
         {
             return;
         }

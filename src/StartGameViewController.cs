@@ -236,9 +236,9 @@ public class StartGameViewController : ViewController
             //登入成功
             //因為我的家場景是在意識層
             var myhomeController =
-                (MyHomeViewController) LoadedPopUpScene.Find(var =>
+                (MyHomeViewController) LoadedPopUpScene.Find(viewController =>
                 {
-                    return var is MyHomeViewController;
+                    return viewController is MyHomeViewController;
                 });
             if (myhomeController != null)
             {

@@ -38,8 +38,8 @@ namespace UnityEngine.UI
             base.Awake();
 
             directionSign = -1;
-            GridLayoutGroup layout1 = content.GetComponent<GridLayoutGroup>();
-            if (layout1 != null && layout1.constraint != GridLayoutGroup.Constraint.FixedColumnCount)
+            GridLayoutGroup layout = content.GetComponent<GridLayoutGroup>();
+            if (layout != null && layout.constraint != GridLayoutGroup.Constraint.FixedColumnCount)
             {
                 Debug.LogError("[LoopHorizontalScrollRect] unsupported GridLayoutGroup constraint");
             }
