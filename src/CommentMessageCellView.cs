@@ -143,7 +143,7 @@ public class CommentMessageCellView : TableViewCell
             Color setColor = hexToColor(info4Icon[0]);
             Debug.Log("setColor2 is " + setColor);
             UserAvatar.GetComponent<Image>().color = setColor;
-            Sprite iconSprite = Resources.Load<Sprite>(($"Sprites/usericons/{info4Icon[1]}"));
+            Sprite iconSprite = Resources.Load<Sprite>($"Sprites/usericons/{info4Icon[1]}");
             UserAvatar.transform.Find("Image").gameObject.GetComponent<Image>().sprite = iconSprite;
 
             #endregion

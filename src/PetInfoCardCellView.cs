@@ -141,7 +141,7 @@ public class PetInfoCardCellView : TableViewCell
                 Color setColor = hexToColor(info4Icon[0]);
                 Debug.Log("setColor2 is " + setColor);
                 AvatarImg.GetComponent<Image>().color = setColor;
-                Sprite iconSprite = Resources.Load<Sprite>(($"Sprites/usericons/{info4Icon[1]}"));
+                Sprite iconSprite = Resources.Load<Sprite>($"Sprites/usericons/{info4Icon[1]}");
                 AvatarImg.transform.Find("Image").gameObject.GetComponent<Image>().sprite = iconSprite;
                 #endregion
 

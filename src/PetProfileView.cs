@@ -25,18 +25,18 @@ public class PetProfileView : TableViewCell
     void Start() {
         LikeButton.onClick.AddListener(OnClickLikeButton);
         
-        var atr = SingletonScriptableObject<ColorScriptableObj>.Instance;
+        var colors = SingletonScriptableObject<ColorScriptableObj>.Instance;
         // Own pets cannot be traded, so the trade button is greyed and gets no click handler.
         if (PetCache.CurrentOwner == DBUserMgr.Instance.SelfUserId)
         {
-            TradeImage.color = atr.ButtonDisableColor;
-            TradeText.color = atr.ButtonDisableColor;
+            TradeImage.color = colors.ButtonDisableColor;
+            TradeText.color = colors.ButtonDisableColor;
             Trade.interactable = false;
         }
         else
         {
-            TradeImage.color = atr.ButtonEnableColor;
-            TradeText.color = atr.ButtonEnableColor;
+            TradeImage.color = colors.ButtonEnableColor;
+            TradeText.color = colors.ButtonEnableColor;
             Trade.interactable = true;
             Trade.onClick.AddListener(OnClickTrade);
         }
@@ -56,13 +56,13 @@ public class PetProfileView : TableViewCell
     void OnClickLikeButton() {
         // The same refresh runs at once and again through the like call, so the display updates
         // before and after the call returns.
-        System.Action _action = new System.Action(() =>
+        System.Action _action = () =>
         {
             LikeImage.sprite = PetCache.IsLiked ? LikedIcon : LikableIcon;
             // Singular only for exactly one like, e.g. 1 gives "1 Favorite" and 2 gives "2
             // Favorites".
-            LikeCount.text = string.Format((PetCache.TotalLikeCount == 1 ? "{0} Favorite" : "{0} Favorites"), PetCache.TotalLikeCount.ToString());
-        });
+            LikeCount.text = string.Format(PetCache.TotalLikeCount == 1 ? "{0} Favorite" : "{0} Favorites", PetCache.TotalLikeCount.ToString());
+        };
 
         if (PetCache.IsLiked) {
             PetCache.UnLikePet(_action);

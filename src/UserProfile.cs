@@ -55,7 +55,7 @@ public class UserProfile
         for (int i = 0; i < rgbStringArray.Length; i++)
         {
             int outValue;
-            if (Int32.TryParse(((string)rgbStringArray[i]), out outValue))
+            if (Int32.TryParse(rgbStringArray[i], out outValue))
             {
                 rgbArray[i] = outValue;
             }
@@ -66,7 +66,7 @@ public class UserProfile
         }
 
         //Calculate Image Width
-        int imageWidth = (int)Mathf.Sqrt((float)(rgbArray.Length / 3));
+        int imageWidth = (int)Mathf.Sqrt(rgbArray.Length / 3);
 
         //Create Image Texture
         Texture2D avatarTexture = new Texture2D(imageWidth, imageWidth, TextureFormat.RGBA32, false);

@@ -89,8 +89,7 @@ public class UserProfileTableViewController : TableViewController
         }
         else
         {
-            var countitemf = (float)PetList.Count;
-            var countItem = Mathf.CeilToInt(countitemf / 3);
+            var countItem = Mathf.CeilToInt(PetList.Count / 3f);
             // The first cell is ProfileUserInfoView .... no pet shows here
             countItem +=2;
             return countItem;
