@@ -120,9 +120,9 @@ public class PetzCollectionHelper : MonoBehaviour
         else
         {
             //Update Popup
-            string s = "Pup";
-            string d = "her";
-            AbandonText.text = string.Format(LocalizationManager.GetTranslation("Close Abandon Popup Message"), s, d);
+            string petName = "Pup";
+            string pronoun = "her";
+            AbandonText.text = string.Format(LocalizationManager.GetTranslation("Close Abandon Popup Message"), petName, pronoun);
 
             AbandonPopup.SetActive(true);
         }
@@ -212,7 +212,7 @@ public class PetzCollectionHelper : MonoBehaviour
         else
         {
             Debug.Log("not enough coins!");
-            ((BuyPetSlot).gameObject.transform.Find("Desc").GetComponent<Text>()).text =
+            BuyPetSlot.gameObject.transform.Find("Desc").GetComponent<Text>().text =
                 LocalizationManager.GetTranslation("Not Enough Coinz");
             if (canPlaySFX)
             {
@@ -232,7 +232,7 @@ public class PetzCollectionHelper : MonoBehaviour
         refreshWallet();
         if (!isEnough)
         {
-            ((BuyPetSlot).gameObject.transform.Find("Desc").GetComponent<Text>()).text =
+            BuyPetSlot.gameObject.transform.Find("Desc").GetComponent<Text>().text =
                 LocalizationManager.GetTranslation("Not Enough Coinz");
 
             if (canPlaySFX)
