@@ -66,8 +66,7 @@ public class ClockAI : MonoBehaviour
                     AudioManager.Instance.GetComponent<AudioSource>().PlayOneShot(sfxDrophang, 0.7f);
                 }
 
-                Vector3 temp = new Vector3(transform.localPosition.x, transform.localPosition.y - 0.8f, transform.localPosition.z + 0.2f);
-                transform.localPosition = temp;
+                transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y - 0.8f, transform.localPosition.z + 0.2f);
                 GetComponent<Rigidbody>().useGravity = false;
                 GetComponent<Rigidbody>().isKinematic = true;
                 tag = "Untagged";

@@ -139,14 +139,10 @@ public class PetAI : MonoBehaviour
 
         // Base scales are captured before any updateWeight call, so fatness is always applied
         // relative to the scene's original proportions.
-        Vector3 FaceHolderOrigCopy = FaceHolder.localScale;
-        Vector3 BodyHolderOrigCopy = BodyHolder.localScale;
-        Vector3 LegRHolderOrigCopy = LegRHolder.localScale;
-        Vector3 ArmRHolderOrigCopy = ArmRHolder.localScale;
-        FaceHolderOrig = FaceHolderOrigCopy;
-        BodyHolderOrig = BodyHolderOrigCopy;
-        LegRHolderOrig = LegRHolderOrigCopy;
-        ArmRHolderOrig = ArmRHolderOrigCopy;
+        FaceHolderOrig = FaceHolder.localScale;
+        BodyHolderOrig = BodyHolder.localScale;
+        LegRHolderOrig = LegRHolder.localScale;
+        ArmRHolderOrig = ArmRHolder.localScale;
     }
 
     private void startSFX()

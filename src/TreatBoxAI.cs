@@ -78,7 +78,7 @@ public class TreatBoxAI : MonoBehaviour
             Vector3 mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             mousePos.y = transform.position.y + 1.2f;
             mousePos.z = transform.position.z - 0.5f;
-            GameObject temp_toy = Instantiate(treat2spawn, mousePos, Quaternion.identity, transform.parent) as GameObject;
+            GameObject temp_toy = Instantiate(treat2spawn, mousePos, Quaternion.identity, transform.parent);
             // Two separate random draws: about 33% get sprite 3, about 22% (0.67 × 0.33) get
             // sprite 4, and the remaining ~45% keep the prefab's own sprite.
             if (Random.value <= 0.33) //Normal flavor
@@ -152,7 +152,7 @@ public class TreatBoxAI : MonoBehaviour
             Vector3 mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             mousePos.y = transform.position.y + 1.2f;
             mousePos.z = transform.position.z - 0.5f;
-            GameObject temp_toy = Instantiate(treat2spawn, mousePos, Quaternion.identity, transform.parent) as GameObject;
+            GameObject temp_toy = Instantiate(treat2spawn, mousePos, Quaternion.identity, transform.parent);
             if (Random.value <= 0.33) //Normal flavor
             {
                 SpriteRenderer foodOb = temp_toy.GetComponentInChildren<SpriteRenderer>();
