@@ -1185,8 +1185,7 @@ public class EditPetBaseViewController : MonoBehaviour
     public void ChangePart(string bodyPart, int idx)
     {
         Debug.Log("changePart "+bodyPart+", #"+idx);
-        Color ddd = new Color(163f/255,173f/255,171f/255);
-        Color sus = new Color(125/255f,201f/255,185f/255);
+        Color selectedColor = new Color(125/255f,201f/255,185f/255);
         
         // Picking an owned part ends any purchase preview.
         if(isPreview)
@@ -1197,9 +1196,9 @@ public class EditPetBaseViewController : MonoBehaviour
         {
             if(areaLayer == 1)
             {
-                allHeadParts[lastHeadNum].GetComponent<Image>().color = ddd;
+                allHeadParts[lastHeadNum].GetComponent<Image>().color = unlockedColor;
                 lastHeadNum = idx;
-                allHeadParts[idx].GetComponent<Image>().color = sus;
+                allHeadParts[idx].GetComponent<Image>().color = selectedColor;
             }
             else
             {
@@ -1211,9 +1210,9 @@ public class EditPetBaseViewController : MonoBehaviour
         {
             if(areaLayer == 4)
             {
-                allEyesParts[lastEyesNum].GetComponent<Image>().color = ddd;
+                allEyesParts[lastEyesNum].GetComponent<Image>().color = unlockedColor;
                 lastEyesNum = idx;
-                allEyesParts[idx].GetComponent<Image>().color = sus;
+                allEyesParts[idx].GetComponent<Image>().color = selectedColor;
             }
             else
             {
@@ -1225,9 +1224,9 @@ public class EditPetBaseViewController : MonoBehaviour
         {
               if(areaLayer == 0)
             {
-                allEarParts[lastEarNum].GetComponent<Image>().color = ddd;
+                allEarParts[lastEarNum].GetComponent<Image>().color = unlockedColor;
                 lastEarNum = idx;
-                allEarParts[idx].GetComponent<Image>().color = sus;
+                allEarParts[idx].GetComponent<Image>().color = selectedColor;
             }
             else
             {
@@ -1239,9 +1238,9 @@ public class EditPetBaseViewController : MonoBehaviour
         {
               if(areaLayer == 3)
             {
-                allTailParts[lastTailNum].GetComponent<Image>().color = ddd;
+                allTailParts[lastTailNum].GetComponent<Image>().color = unlockedColor;
                 lastTailNum = idx;
-                allTailParts[idx].GetComponent<Image>().color = sus;
+                allTailParts[idx].GetComponent<Image>().color = selectedColor;
             }
             else
             {
@@ -1253,9 +1252,9 @@ public class EditPetBaseViewController : MonoBehaviour
         {
               if(areaLayer == 5)
             {
-                allMouthParts[lastMouthNum].GetComponent<Image>().color = ddd;
+                allMouthParts[lastMouthNum].GetComponent<Image>().color = unlockedColor;
                 lastMouthNum = idx;
-                allMouthParts[idx].GetComponent<Image>().color = sus;
+                allMouthParts[idx].GetComponent<Image>().color = selectedColor;
             }
             else
             {
@@ -1267,9 +1266,9 @@ public class EditPetBaseViewController : MonoBehaviour
         {
               if(areaLayer == 2)
             {
-                allBodyParts[lastBodyNum].GetComponent<Image>().color = ddd;
+                allBodyParts[lastBodyNum].GetComponent<Image>().color = unlockedColor;
                 lastBodyNum = idx;
-                allBodyParts[idx].GetComponent<Image>().color = sus;
+                allBodyParts[idx].GetComponent<Image>().color = selectedColor;
             }
             else
             {
@@ -1285,8 +1284,8 @@ public class EditPetBaseViewController : MonoBehaviour
     public void ChangeAreaLayer(int buttonNumber)
     {
         Debug.Log("changearealayer #"+buttonNumber);
-        Color ddd = new Color(163f/255,173f/255,171f/255,0f);
-        Color sus = new Color(125/255f,201f/255,185f/255);
+        Color hiddenColor = new Color(163f/255,173f/255,171f/255,0f);
+        Color selectedColor = new Color(125/255f,201f/255,185f/255);
         // Returns early when the area is already selected. Callers that must redraw the current
         // area set areaLayer to -1 first to force this branch.
         if(buttonNumber != areaLayer)
@@ -1323,37 +1322,37 @@ public class EditPetBaseViewController : MonoBehaviour
             for (int i = 0; i < allEarParts.Count; i++)
             {
                 allEarParts[i].transform.Find("Lock").gameObject.SetActive(false);
-                allEarParts[i].GetComponent<Image>().color = ddd;
+                allEarParts[i].GetComponent<Image>().color = hiddenColor;
                 allEarParts[i].GetComponent<Image>().raycastTarget = false;
             }
             for (int i = 0; i < allHeadParts.Count; i++)
             {
                 allHeadParts[i].transform.Find("Lock").gameObject.SetActive(false);
-                allHeadParts[i].GetComponent<Image>().color = ddd;
+                allHeadParts[i].GetComponent<Image>().color = hiddenColor;
                 allHeadParts[i].GetComponent<Image>().raycastTarget = false;
             }
             for (int i = 0; i < allBodyParts.Count; i++)
             {
                 allBodyParts[i].transform.Find("Lock").gameObject.SetActive(false);
-                allBodyParts[i].GetComponent<Image>().color = ddd;
+                allBodyParts[i].GetComponent<Image>().color = hiddenColor;
                 allBodyParts[i].GetComponent<Image>().raycastTarget = false;
             }
             for (int i = 0; i < allTailParts.Count; i++)
             {
                 allTailParts[i].transform.Find("Lock").gameObject.SetActive(false);
-                allTailParts[i].GetComponent<Image>().color = ddd;
+                allTailParts[i].GetComponent<Image>().color = hiddenColor;
                 allTailParts[i].GetComponent<Image>().raycastTarget = false;
             }
             for (int i = 0; i < allEyesParts.Count; i++)
             {
                 allEyesParts[i].transform.Find("Lock").gameObject.SetActive(false);
-                allEyesParts[i].GetComponent<Image>().color = ddd;
+                allEyesParts[i].GetComponent<Image>().color = hiddenColor;
                 allEyesParts[i].GetComponent<Image>().raycastTarget = false;
             }
             for (int i = 0; i < allMouthParts.Count; i++)
             {
                 allMouthParts[i].transform.Find("Lock").gameObject.SetActive(false);
-                allMouthParts[i].GetComponent<Image>().color = ddd;
+                allMouthParts[i].GetComponent<Image>().color = hiddenColor;
                 allMouthParts[i].GetComponent<Image>().raycastTarget = false;
             }
             // Makes the next slider callback skip its work, so copying the selected area's values
@@ -1389,7 +1388,7 @@ public class EditPetBaseViewController : MonoBehaviour
                         allEarParts[i].GetComponent<Image>().color = unlockedColor;
                         if (i == lastEarNum)
                         {
-                            allEarParts[i].GetComponent<Image>().color = sus;
+                            allEarParts[i].GetComponent<Image>().color = selectedColor;
                         }
                     }
                     allEarParts[i].GetComponent<Image>().raycastTarget = true;
@@ -1417,7 +1416,7 @@ public class EditPetBaseViewController : MonoBehaviour
                         allHeadParts[i].GetComponent<Image>().color = unlockedColor;
                         if (i == lastHeadNum)
                         {
-                            allHeadParts[i].GetComponent<Image>().color = sus;
+                            allHeadParts[i].GetComponent<Image>().color = selectedColor;
                         }
                     }
                     allHeadParts[i].GetComponent<Image>().raycastTarget = true;
@@ -1446,7 +1445,7 @@ public class EditPetBaseViewController : MonoBehaviour
                         allBodyParts[i].GetComponent<Image>().color = unlockedColor;
                         if (i== lastBodyNum)
                         {
-                            allBodyParts[i].GetComponent<Image>().color = sus;
+                            allBodyParts[i].GetComponent<Image>().color = selectedColor;
                         }
                     }
                     allBodyParts[i].GetComponent<Image>().raycastTarget = true;
@@ -1476,7 +1475,7 @@ public class EditPetBaseViewController : MonoBehaviour
                         allTailParts[i].GetComponent<Image>().color = unlockedColor;
                         if (i== lastTailNum)
                         {
-                            allTailParts[i].GetComponent<Image>().color = sus;
+                            allTailParts[i].GetComponent<Image>().color = selectedColor;
                         }
                     }
                     allTailParts[i].GetComponent<Image>().raycastTarget = true;
@@ -1503,7 +1502,7 @@ public class EditPetBaseViewController : MonoBehaviour
                         allEyesParts[i].GetComponent<Image>().color = unlockedColor;
                         if (i== lastEyesNum)
                         {
-                            allEyesParts[i].GetComponent<Image>().color = sus;
+                            allEyesParts[i].GetComponent<Image>().color = selectedColor;
                         }
                     }
                     allEyesParts[i].GetComponent<Image>().raycastTarget = true;
@@ -1534,7 +1533,7 @@ public class EditPetBaseViewController : MonoBehaviour
                         allMouthParts[i].GetComponent<Image>().color = unlockedColor;
                         if (i== lastMouthNum)
                         {
-                            allMouthParts[i].GetComponent<Image>().color = sus;
+                            allMouthParts[i].GetComponent<Image>().color = selectedColor;
                         }
                     }
                     allMouthParts[i].GetComponent<Image>().raycastTarget = true;

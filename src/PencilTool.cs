@@ -127,8 +127,8 @@ public class PencilTool : MonoBehaviour {
 				}
 				Debug.Log ("start detect draw on new body part");
 				if (masterToolHelper.isDropper) {
-					RectFloat rect1 = RectFloat.GetBodyRect (BodyPart.name);
-					getColor (BodyPart.GetComponent<Image> (), rect1);
+					RectFloat rect = RectFloat.GetBodyRect (BodyPart.name);
+					getColor (BodyPart.GetComponent<Image> (), rect);
 				}
 				else {
 					RectFloat rect = RectFloat.GetBodyRect (BodyPart.name);
@@ -139,8 +139,8 @@ public class PencilTool : MonoBehaviour {
 			if (Input.mousePosition != oldPos) {
 				oldPos = Input.mousePosition;
 				if (masterToolHelper.isDropper) {
-					RectFloat rect1 = RectFloat.GetBodyRect (BodyPart.name);
-					getColor (BodyPart.GetComponent<Image> (), rect1);
+					RectFloat rect = RectFloat.GetBodyRect (BodyPart.name);
+					getColor (BodyPart.GetComponent<Image> (), rect);
 				}
 				else if (masterToolHelper.isBucket) {
 					if (masterToolHelper.isZoomed < 1) {
@@ -148,11 +148,11 @@ public class PencilTool : MonoBehaviour {
 							checkingUndoFill = true;
 							StartCoroutine (wait4Zoom (0.35f, masterToolHelper.GOEditorContext.undos.Count));
 						}
-						RectFloat rect2 = RectFloat.GetBodyRect (BodyPart.name);
-						SetFillArea (BodyPart.GetComponent<Image> (), rect2, false);
+						RectFloat rect = RectFloat.GetBodyRect (BodyPart.name);
+						SetFillArea (BodyPart.GetComponent<Image> (), rect, false);
 					} else {
-						RectFloat rect2 = RectFloat.GetBodyRect (BodyPart.name);
-						SetFillArea (BodyPart.GetComponent<Image> (), rect2, true);
+						RectFloat rect = RectFloat.GetBodyRect (BodyPart.name);
+						SetFillArea (BodyPart.GetComponent<Image> (), rect, true);
 					}
 				}
 				else {
@@ -179,11 +179,11 @@ public class PencilTool : MonoBehaviour {
 					checkingUndoFill = true;
 					StartCoroutine (wait4Zoom (0.35f, masterToolHelper.GOEditorContext.undos.Count));
 				}
-				RectFloat rect2 = RectFloat.GetBodyRect (BodyPart.name);
-				SetFillArea (BodyPart.GetComponent<Image> (), rect2, false);
+				RectFloat rect = RectFloat.GetBodyRect (BodyPart.name);
+				SetFillArea (BodyPart.GetComponent<Image> (), rect, false);
 			} else {
-				RectFloat rect2 = RectFloat.GetBodyRect (BodyPart.name);
-				SetFillArea (BodyPart.GetComponent<Image> (), rect2, true);
+				RectFloat rect = RectFloat.GetBodyRect (BodyPart.name);
+				SetFillArea (BodyPart.GetComponent<Image> (), rect, true);
 			}
 		}
 	}
@@ -217,7 +217,6 @@ public class PencilTool : MonoBehaviour {
 
 	///draw bucket
 	private void SetFillArea(Image body, RectFloat area, bool isZoomed){
-		var mousePosition = Input.mousePosition;
 		Vector2 point;
 		RectTransformUtility.ScreenPointToLocalPointInRectangle (body.GetComponent<RectTransform> (), 
 			new Vector2 (Input.mousePosition.x, Input.mousePosition.y), null, out point);
@@ -265,7 +264,6 @@ public class PencilTool : MonoBehaviour {
 	}
 
 	private void getColor(Image body, RectFloat area){
-		var mousePosition = Input.mousePosition;
 		Vector2 point;
 		RectTransformUtility.ScreenPointToLocalPointInRectangle (body.GetComponent<RectTransform> (), 
 			new Vector2 (Input.mousePosition.x, Input.mousePosition.y), null, out point);
@@ -280,7 +278,6 @@ public class PencilTool : MonoBehaviour {
 	}
 
 	private void SetEditableArea(Image body, RectFloat area){
-		var mousePosition = Input.mousePosition;
 		Vector2 point;
 		RectTransformUtility.ScreenPointToLocalPointInRectangle (body.GetComponent<RectTransform> (), 
 			new Vector2 (Input.mousePosition.x, Input.mousePosition.y), null, out point);

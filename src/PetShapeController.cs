@@ -32,10 +32,10 @@ public class PetShapeController : MonoBehaviour
     [SerializeField] List<RectTransform> AllHolder = new List<RectTransform>();
     
     /// <summary>
-    /// For each holder, data2Restore wins over _data2Restore when both have its name; a name in
-    /// neither keeps its current layout.
+    /// For each holder, data2Restore wins over rectTransforms2Restore when both have its name; a
+    /// name in neither keeps its current layout.
     /// </summary>
-    public void SetShape(Dictionary<string, RectTransformSerializable> data2Restore = null, Dictionary<string, RectTransform> _data2Restore = null) {
+    public void SetShape(Dictionary<string, RectTransformSerializable> data2Restore = null, Dictionary<string, RectTransform> rectTransforms2Restore = null) {
         if(_holder4Shape == null) {
             _holder4Shape = new Dictionary<string, RectTransform>();
         }
@@ -49,8 +49,8 @@ public class PetShapeController : MonoBehaviour
             if (data2Restore != null && data2Restore.ContainsKey(theName)) {
                 RectTransformCache.SetRectTransform(theRT, data2Restore[theName]);
             }
-            else if (_data2Restore != null && _data2Restore.ContainsKey(theName)) {
-                RectTransformCache.SetRectTransform(theRT, _data2Restore[theName]);
+            else if (rectTransforms2Restore != null && rectTransforms2Restore.ContainsKey(theName)) {
+                RectTransformCache.SetRectTransform(theRT, rectTransforms2Restore[theName]);
             }
             if (!_holder4Shape.ContainsKey(theName)) {
                 _holder4Shape.Add(theName, theRT);
