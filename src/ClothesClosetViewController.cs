@@ -22,14 +22,14 @@ public class ClothesClosetViewController : ViewController
 
     public void openClothesCloset()
     {
-        Action<string, string> callback = (clothingType, collarzSaved) =>
+        Action<string, string> callback = (clothingType, clothingItem) =>
         {
             // "nochange" is the popup's result for closing without a selection.
             if (clothingType == "nochange")
             {
                 return;
             }
-            this.dressPet(clothingType, collarzSaved);
+            this.dressPet(clothingType, clothingItem);
         };
         LoadPopUpScene(eScene.PetClothing_Popup, callback);
 

@@ -263,8 +263,7 @@ public class EditPetAllViewController : ViewController
 
     void loadOnePet(int petId)
     {
-        int randPet = petId;
-        DBPetMgr.Instance.GetOnePet(randPet, (petInfo) =>
+        DBPetMgr.Instance.GetOnePet(petId, (petInfo) =>
         {
             // Indexes BodyPart2Save directly, so a loaded pet missing any of these 13 keys throws
             // here.
@@ -296,7 +295,7 @@ public class EditPetAllViewController : ViewController
             // checkIfOwned polls until it shows up.
             if (petInfo.UnlockedBodyAsString == null) {
                 Debug.Log("string was null");
-                PetBaseView.checkBody(randPet);
+                PetBaseView.checkBody(petId);
                 Debug.Log("now have string " + petInfo.UnlockedBodyAsString);
                 StartCoroutine(checkIfOwned(petId));
             }
@@ -316,8 +315,7 @@ public class EditPetAllViewController : ViewController
         yield return new WaitForSeconds(0.1f);
 
         Debug.Log("checking if owned, was null");
-        int randPet = petId;
-        DBPetMgr.Instance.GetOnePet(randPet, (petInfo) =>
+        DBPetMgr.Instance.GetOnePet(petId, (petInfo) =>
         {
             Debug.Log("petInfo bodypart is " + petInfo.UnlockedBodyAsString);
             if (petInfo.UnlockedBodyAsString == null) {
@@ -337,8 +335,8 @@ public class EditPetAllViewController : ViewController
         // Goes through pet ids 1 to 299 one by one. Each callback overwrites the same editor
         // holders and texture.
         for (int iPet = 0; iPet < 299; iPet++) {
-            int randPet = iPet + 1;
-            DBPetMgr.Instance.GetOnePet(randPet, (petInfo) => {
+            int petId = iPet + 1;
+            DBPetMgr.Instance.GetOnePet(petId, (petInfo) => {
                 RectTransformCache.SetRectTransform(PetBaseView.EarRHolder, petInfo.BodyPart2Save["EarRHolder"]);
                 RectTransformCache.SetRectTransform(PetBaseView.EarLHolder, petInfo.BodyPart2Save["EarLHolder"]);
                 RectTransformCache.SetRectTransform(PetBaseView.BodyHolder, petInfo.BodyPart2Save["BodyHolder"]);
@@ -361,7 +359,7 @@ public class EditPetAllViewController : ViewController
                 editTexture.Apply();
 
                 Debug.Log("petInfo bodypart is " + petInfo.UnlockedBodyAsString);
-                PetBaseView.checkBody(randPet);
+                PetBaseView.checkBody(petId);
             }, false);
         }
     }
