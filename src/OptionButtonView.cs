@@ -17,10 +17,10 @@ public class OptionButtonView : MonoBehaviour
     public ColorScriptableObj AllColor;
     bool NeedComfirm = false;
 
-    public void SetButton(eOptionButton name)
+    public void SetButton(eOptionButton buttonType)
     {
-        ButtonType = name;
-        SwitchButton(name);
+        ButtonType = buttonType;
+        SwitchButton(buttonType);
 
     }
 

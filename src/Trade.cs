@@ -126,11 +126,11 @@ public class Trade
     /// </summary>
     public static Trade StartTrade(string selfUserID, string receiverUserID)
     {
-        Trade thisTradeSt = new Trade();
-        thisTradeSt.UserIdStarter = selfUserID;
-        thisTradeSt.UserIdReceiver = receiverUserID;
-        thisTradeSt.SubTradeList.Add(new SubTrade(selfUserID, receiverUserID, thisTradeSt));
-        return thisTradeSt;
+        Trade newTrade = new Trade();
+        newTrade.UserIdStarter = selfUserID;
+        newTrade.UserIdReceiver = receiverUserID;
+        newTrade.SubTradeList.Add(new SubTrade(selfUserID, receiverUserID, newTrade));
+        return newTrade;
     }
     /// <summary>
     /// Builds a counter-offer from the local user: each side's pets, coins and gems from the last

@@ -51,9 +51,7 @@ public class TradeAddPetTableViewController : TableViewController
         }
         else
         {
-            var countitemf = (float)PetList.Count;
-            var countItem = Mathf.CeilToInt(countitemf / 3);
-            return countItem;
+            return Mathf.CeilToInt(PetList.Count / 3f);
         }
     }
 
